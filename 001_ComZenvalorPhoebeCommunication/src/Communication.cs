@@ -52,13 +52,13 @@ namespace Com.Zenvalor.Phoebe.Communication
         public string m_sAccountFullName;
         public string m_sAccountPsw;
         public string m_sToken;
-        public ServerAPIStatus m_status;
+        public LoginStatus m_status;
 
         /// <summary>
         /// The token and server status arrive with the login, along with the guid that links them
         /// to the LoginDoneTag request.
         /// </summary>
-        public LoginDoneArgs(string sGuid, string sAccountFullName, string sAccountPsw, string sToken, ServerAPIStatus status)
+        public LoginDoneArgs(string sGuid, string sAccountFullName, string sAccountPsw, string sToken, LoginStatus status)
         {
             m_sGuid = sGuid;
             m_sAccountFullName = sAccountFullName;

@@ -213,7 +213,7 @@ namespace Com.Zenvalor.Phoebe.Communication
                 }
 
             }
-            if (s_PhotoViewSynThread.ThreadState != ThreadState.Aborted && s_PhotoViewSynThread.ThreadState != ThreadState.Stopped)
+            if ((s_PhotoViewSynThread.ThreadState & (ThreadState.Aborted | ThreadState.Stopped)) == 0)
                 return false;
             else
                 return true;

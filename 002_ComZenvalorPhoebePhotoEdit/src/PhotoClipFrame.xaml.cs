@@ -51,7 +51,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         public void InitData()
         {
-            if (this.m_CropMode == CropMode.UserShape)
+            if (this.m_CropMode == CropMode.FreeCrop)
             {
                 this.ClipSize = new Size(this.m_ImageResolution.Width / 2.0, this.m_ImageResolution.Height / 2.0);
             }
@@ -197,10 +197,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (this.m_CropMode != value)
                 {
                     this.m_CropMode = value;
-                    if (this.m_CropMode == CropMode.UserShape)
+                    if (this.m_CropMode == CropMode.FreeCrop)
                     {
                         // Zero marks free aspect; every ratio-based branch in mouse handling is
-                        // skipped for UserShape, so nothing divides by this zero.
+                        // skipped for FreeCrop, so nothing divides by this zero.
                         this.m_ClipRatio = 0.0;
                     }
                     else if (this.m_CropMode == CropMode.FourToThree)
@@ -604,7 +604,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 }
                 if (((this.m_DragMode == ClipFrameDragMode.LB) || (this.m_DragMode == ClipFrameDragMode.LT)) || ((this.m_DragMode == ClipFrameDragMode.RB) || (this.m_DragMode == ClipFrameDragMode.RT)))
                 {
-                    if (this.m_CropMode == CropMode.UserShape)
+                    if (this.m_CropMode == CropMode.FreeCrop)
                     {
                         // Rect built from two points normalizes itself, so dragging past the fixed
                         // corner flips the frame instead of giving a negative size.
@@ -650,7 +650,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                         this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num2, this.m_DragStartPoint.Y + num)), true);
                     }
                 }
-                else if (this.m_CropMode == CropMode.UserShape)
+                else if (this.m_CropMode == CropMode.FreeCrop)
                 {
                     // Free-aspect edge drags reuse the current width or height for the other axis,
                     // keeping the fixed opposite edge.

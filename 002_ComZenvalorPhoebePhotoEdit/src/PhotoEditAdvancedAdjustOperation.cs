@@ -67,6 +67,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         public override void OnApplyTemplate()
         {
+            this.Loaded += new RoutedEventHandler(OnLoaded);
             m_ApplyBtn = FindName("ApplyBtn") as ButtonItem;
             m_CancelBtn = FindName("CancelBtn") as ButtonItem;
             m_BrightnessSlider = FindName("BrightnessSlider") as Slider;

@@ -152,6 +152,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         public override void OnApplyTemplate()
         {
+            this.Loaded += new RoutedEventHandler(OnLoaded);
             m_ApplyBtn = this.FindName("ApplyBtn") as ButtonItem;
             m_CancelBtn = this.FindName("CancelBtn") as ButtonItem;
             if (null != m_ApplyBtn && null != m_CancelBtn)

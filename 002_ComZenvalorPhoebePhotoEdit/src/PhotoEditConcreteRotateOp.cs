@@ -46,6 +46,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         public override void OnApplyTemplate()
         {
+            this.Loaded += new RoutedEventHandler(OnLoaded);
             m_ClockWiseBtn = FindName("ClockWiseButton") as ButtonItem;
             m_AntiClockWiseBtn = FindName("AntiClockWiseButton") as ButtonItem;
             m_VerMirrorBtn = FindName("VerMirrorButton") as ButtonItem;

@@ -87,6 +87,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         }
         public override void OnApplyTemplate()
         {
+            this.Loaded += new RoutedEventHandler(OnLoaded);
             m_ApplyBtn      = FindName("PART_ApplyBtn") as ButtonItem;
             m_CancelBtn     = FindName("PART_CancelBtn") as ButtonItem;
             m_SizeSlider    = FindName("PART_SizeSlider") as Slider;

@@ -29,12 +29,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
         public override void OnApplyTemplate()
         {
+            this.Loaded += new RoutedEventHandler(OnLoaded);
         }
 
-        /// <summary>
-        /// Not subscribed in this file, so the loaded flag is set only if the markup wires the
-        /// handler.
-        /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             m_contentLoaded = true;

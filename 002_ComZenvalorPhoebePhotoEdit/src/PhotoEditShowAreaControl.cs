@@ -1031,9 +1031,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         public bool OnCropEffectHandler(CropOperationData cropOperationData)
         {
             bool result = false;
-            // SetSize and ResetSize only change the clip frame and return false; only Apply can
+            // CropSizeChanged and ResetSize only change the clip frame and return false; only Apply can
             // return true.
-            if (cropOperationData.CropOperation == CropOperationEnum.SetSize)
+            if (cropOperationData.CropOperation == CropOperationEnum.CropSizeChanged)
             {
                 m_EditCanvas.ClipFrame.ClipSize = new Size((double)cropOperationData.Width, (double)cropOperationData.Height);
                 m_EditCanvas.ClipFrame.CropMode = cropOperationData.CropMode;
@@ -1339,9 +1339,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         /// </summary>
         public void OnCanvasSizeChanged()
         {
-            // The slider receives the raw scale percentage here, not the SetSliderValue mapping
-            // used everywhere else.
-            m_ScaleSlider.Value = m_EditCanvas.CurrentScale;
+            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.CurrentScale);
             this.SetFitButtonEnabled();
             UpdateCurrentScale();
         }

@@ -23,8 +23,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             ListView listView = PhoebeGloablUIUtil.TryFindParent<ListView>(textBlock);
             GridView gridView = listView.View as GridView;
             GridViewColumnCollection feilds = gridView.Columns;
-            // The guard allows exactly four columns, which still reaches index 4.
-            if (feilds.Count >= 4)
+            if (feilds.Count >= 5)
             {
                 if (value + 20 > feilds[4].Width || Double.IsNaN(feilds[4].Width))
                 {

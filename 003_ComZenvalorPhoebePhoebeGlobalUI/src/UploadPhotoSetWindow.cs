@@ -44,6 +44,9 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         public UploadPhotoSetWindow()
         {
             InitializeComponent();
+            UploadNewAlbumControl.NewAlbumNameTextBox.TextChanged += NewAlbumNameTextBox_TextChanged;
+            UploadNewAlbumControl.NewAlbumDescTextBox.TextChanged += NewAlbumDescTextBox_TextChanged;
+            UploadNewAlbumControl.FirstPasswordTextBox.PasswordChanged += FirstPasswordTextBox_PasswordChanged;
         }
 
         public UploadPhotoSetWindow(string sDefaultAlbumName,string sAccountName, string sWaterExampleFilePath)
@@ -651,7 +654,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
             // Only text watermarks set m_IsAddWaterMark. Any other type passes with the flag false
             // and an empty string.
-            if (PART_AddWaterMarkUserControl.AddWaterMarkTypeProperty == AddWaterMarkType.WaterMarkType_String)
+            if (PART_AddWaterMarkUserControl.AddWaterMarkTypeProperty == AddTextWaterMarkEnum.TextWaterMark)
             {
                 this.m_IsAddWaterMark = true;
                 this.m_sAddWaterMarkStr = PART_AddWaterMarkUserControl.WaterMarkText;
