@@ -133,8 +133,10 @@ namespace Com.Zenvalor.Phoebe.Communication
                 string[] parts = sAnswer.Trim().Split(new char[] { ' ' }, 2);
                 if (parts.Length == 2 && parts[0] == "OK")
                     sToken = parts[1];
-                else if (parts.Length == 2 && parts[0] == "ERR" && Enum.IsDefined(typeof(LoginStatus), parts[1]))
-                    errorCode = ErrorCode.PGERR_INVALID_PARAM; // 密码错误或用户不存在
+                else if (parts.Length == 2 && parts[0] == "ERR" && parts[1] == LoginStatus.PasswordError.ToString())
+                    errorCode = ErrorCode.PGERR_PASSWORD_ERROR;
+                else if (parts.Length == 2 && parts[0] == "ERR" && parts[1] == LoginStatus.UserNotExist.ToString())
+                    errorCode = ErrorCode.PGERR_USER_NOT_EXIST;
                 else
                     errorCode = ErrorCode.PGERR_UNKNOWN;
             }

@@ -21,6 +21,8 @@ namespace Com.Zenvalor.Phoebe.ServerAPI
         PGERR_FILE_WRITE_FAILED,
         PGERR_INVALID_PARAM,
         PGERR_NETWORK_FAILED,
+        PGERR_PASSWORD_ERROR,
+        PGERR_USER_NOT_EXIST,
         PGERR_UNKNOWN
     }
 }

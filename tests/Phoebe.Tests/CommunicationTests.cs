@@ -71,7 +71,7 @@ namespace Phoebe.Tests
                 Assert.Equal("demo", NetAlbumDataOperations.s_sAccountName);
 
                 LoginErrorArgs wrong = Assert.IsType<LoginErrorArgs>(Login("demo", "wrong"));
-                Assert.Equal(ErrorCode.PGERR_INVALID_PARAM, wrong.m_sErrorCode);
+                Assert.Equal(ErrorCode.PGERR_PASSWORD_ERROR, wrong.m_sErrorCode);
                 Assert.Equal("login demo ERR PasswordError", server.StandardOutput.ReadLine());
             }
             finally
