@@ -10,7 +10,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     public class PhotoControlBase : UserControl
     {
         /// <summary>
-        /// 控件移除事件（冒泡），由 RaiseEventImpl 引发；到达每个 PhotoControlBase 时调用其 OnRemoveControl
+        /// 控件移除事件（冒泡），由 RaiseEventImpl 引发，宿主收到后移除控件并调用其 OnRemoveControl
         /// </summary>
         public static readonly RoutedEvent RemoveControlEvent = EventManager.RegisterRoutedEvent(
             "RemoveControl", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(PhotoControlBase));
@@ -24,12 +24,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// 资源 XAML 文件名
         /// </summary>
         private string m_sResXamlName;
-
-        static PhotoControlBase()
-        {
-            EventManager.RegisterClassHandler(typeof(PhotoControlBase), RemoveControlEvent,
-                new RoutedEventHandler(OnRemoveControlEvent));
-        }
 
         public PhotoControlBase(string resXamlName)
         {
@@ -65,15 +59,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         protected void RaiseEventImpl(RoutedEvent routedEvent)
         {
             RaiseEvent(new RoutedEventArgs(routedEvent, this));
-        }
-
-        private static void OnRemoveControlEvent(object sender, RoutedEventArgs e)
-        {
-            PhotoControlBase control = sender as PhotoControlBase;
-            if (control != null)
-            {
-                control.OnRemoveControl(e);
-            }
         }
     }
 }

@@ -196,31 +196,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                 return ParseLong(((XmlElement)photo.ParentNode).GetAttribute(XmlConstStringDefine.sNet_AlbumElement_IDAttribute), -1);
             }
         }
-
-        /// <summary>
-        /// 记下照片的本地缓存路径，下次直接使用
-        /// </summary>
-        internal static void SetNetAlbumPhotoNodeAttribute(long lPhotoId, string sAttributeName, string sValue)
-        {
-            lock (s_FileLock)
-            {
-                XmlDocument doc = LoadNetAlbumList();
-                XmlElement photo = (doc == null) ? null : FindPhotoNode(doc, lPhotoId);
-                if (photo == null)
-                {
-                    return;
-                }
-                try
-                {
-                    photo.SetAttribute(sAttributeName, sValue);
-                    doc.Save(GetNetAlbumListPath());
-                }
-                catch (Exception ex)
-                {
-                    PhoebeGlobalTrace.WriteMsgLog("SetNetAlbumPhotoNodeAttribute failed: " + ex.Message, true);
-                }
-            }
-        }
     }
 
     /// <summary>
@@ -295,11 +270,6 @@ namespace Com.Zenvalor.Phoebe.FManager
                         error(new DelegateBasePostArgs());
                     }
                     return;
-                }
-
-                if (opType == OperationType.PointMF)
-                {
-                    NetAlbumDataOperations.SetNetAlbumPhotoNodeAttribute(lPhotoId, XmlConstStringDefine.sNet_PhotoElement_MFCACHEAttribute, sSavePath);
                 }
 
                 if (finished != null)
