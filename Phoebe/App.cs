@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using System.Windows.Threading;
 using Com.Zenvalor.Phoebe.Communication;
 using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
@@ -46,7 +47,9 @@ namespace Com.Zenvalor.Phoebe
             m_MainWindow.Height = 720;
             m_MainWindow.Content = panel;
             m_MainWindow.StateChanged += caption.OnWindowStateChanged;
-            m_MainWindow.Resources["TrayIconContextMenu"] = CreateTrayIconContextMenu();
+            // 没有托盘图标：托盘菜单也作主窗口的右键菜单，登录项才点得到
+            m_MainWindow.ContextMenu = CreateTrayIconContextMenu();
+            m_MainWindow.Resources["TrayIconContextMenu"] = m_MainWindow.ContextMenu;
             this.MainWindow = m_MainWindow;
             m_MainWindow.Show();
 
@@ -55,7 +58,7 @@ namespace Com.Zenvalor.Phoebe
             string sUserName, sPassword;
             bool bKeepPassword, bAutoLogin;
             LoginAssistant.ReadDefaultUserInfo(out sUserName, out sPassword, out bKeepPassword, out bAutoLogin);
-            if (bAutoLogin && !string.IsNullOrEmpty(sUserName))
+            if (bAutoLogin)
             {
                 new LoginwithoutWindow().DoAutoLogin(true);
             }
@@ -70,7 +73,7 @@ namespace Com.Zenvalor.Phoebe
             }
             else if (args.Length == 2 && args[0] == "/upload")
             {
-                OpenUploadSet(Path.GetFullPath(args[1]));
+                OpenUploadSetWhenSignedIn(Path.GetFullPath(args[1]), bAutoLogin);
             }
         }
 
@@ -103,8 +106,11 @@ namespace Com.Zenvalor.Phoebe
 
         private void OpenEditor(string sPhotoPath)
         {
+            // 照片在控件载入前给出：编辑区载入时从编辑列表中取出并显示
             PhotoEditControl editor = new PhotoEditControl();
-            editor.Loaded += (s, e) => editor.InitFileFromPhoebeView(sPhotoPath);
+            editor.Filename = sPhotoPath;
+            editor.Focusable = true;
+            editor.Loaded += (s, e) => editor.Focus();
             editor.AddHandler(PhotoControlBase.RemoveControlEvent, new RoutedEventHandler((s, e) =>
             {
                 editor.OnRemoveControl(e);
@@ -133,6 +139,22 @@ namespace Com.Zenvalor.Phoebe
             {
                 PhoebeGlobalTrace.WriteMsgLog("Print crop kept: " + sPhotoPath + " " + cropPhoto.CropPhotoImage.Width + "x" + cropPhoto.CropPhotoImage.Height, false);
             }
+        }
+
+        // 自动登录时等登录应答(最多 15 秒)再打开上传窗口，窗口列出登录帐号的相册
+        private void OpenUploadSetWhenSignedIn(string sPhotoPath, bool bWaitLogin)
+        {
+            DateTime deadline = DateTime.Now.AddSeconds(bWaitLogin ? 15 : 0);
+            DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
+            timer.Tick += (s, e) =>
+            {
+                if (AccountInfo.IsLoginIn() || DateTime.Now >= deadline)
+                {
+                    timer.Stop();
+                    OpenUploadSet(sPhotoPath);
+                }
+            };
+            timer.Start();
         }
 
         private void OpenUploadSet(string sPhotoPath)

@@ -792,6 +792,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
                         // fit scale is recalculated for the new shape.
                         m_EditCanvas.ImageContentSize = new Size(m_EditCanvas.ImageContentSize.Height, m_EditCanvas.ImageContentSize.Width);
                         Size orginSize = this.m_ShowEditImageControl.GetImageSize();
+                        m_EditCanvas.ClipFrame.ImageResolution = orginSize;
                         Size imageContentSize = new Size();
                         PhoebeGlobalImage.GetScaleSize((uint)orginSize.Width, (uint)orginSize.Height,
                             (uint)m_EditCanvas.ActualWidth - 20, (uint)m_EditCanvas.ActualHeight - 20, out imageContentSize);

@@ -20,7 +20,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         }
 
         /// <summary>
-        /// 当前登录用户的网络相册列表 (read afresh, never null)
+        /// 当前登录用户的网络相册列表 (never null)
         /// </summary>
         public NetAlbumListDataSource NetAlbumDataSource
         {

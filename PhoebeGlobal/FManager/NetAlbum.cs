@@ -65,6 +65,11 @@ namespace Com.Zenvalor.Phoebe.FManager
 
         private static readonly object s_FileLock = new object();
 
+        // 上次读出的相册列表，及其文件路径与修改时间
+        private static NetAlbumListDataSource s_DataSource;
+        private static string s_sDataSourcePath;
+        private static DateTime s_DataSourceFileTime;
+
         private static string GetNetAlbumListPath()
         {
             if (string.IsNullOrEmpty(s_sAccountName))
@@ -125,30 +130,39 @@ namespace Com.Zenvalor.Phoebe.FManager
         }
 
         /// <summary>
-        /// 登录用户的网络相册；没有登录或没有列表文件时为空列表
+        /// 登录用户的网络相册；没有登录或没有列表文件时为空列表。
+        /// 列表文件没有变化时返回上次读出的列表
         /// </summary>
         public static NetAlbumListDataSource GetNetAlbumDataSource()
         {
-            NetAlbumListDataSource dataSource = new NetAlbumListDataSource();
             lock (s_FileLock)
             {
-                XmlDocument doc = LoadNetAlbumList();
-                if (doc == null)
+                string sPath = GetNetAlbumListPath();
+                DateTime fileTime = (sPath != null && File.Exists(sPath)) ? File.GetLastWriteTimeUtc(sPath) : DateTime.MinValue;
+                if (s_DataSource != null && sPath == s_sDataSourcePath && fileTime == s_DataSourceFileTime)
                 {
-                    return dataSource;
+                    return s_DataSource;
                 }
 
-                foreach (XmlNode node in GetAlbumNodes(doc))
+                NetAlbumListDataSource dataSource = new NetAlbumListDataSource();
+                XmlDocument doc = LoadNetAlbumList();
+                if (doc != null)
                 {
-                    XmlElement album = (XmlElement)node;
-                    NetAlbumItem item = new NetAlbumItem();
-                    item.NetAlbumIDProperty = ParseLong(album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_IDAttribute), 0);
-                    item.NetAlbumNameProperty = album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_NameAttribute);
-                    item.AuthrityProperty = (int)ParseLong(album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_AuthorityAttribute), 2);
-                    dataSource.DataSource.Add(item);
+                    foreach (XmlNode node in GetAlbumNodes(doc))
+                    {
+                        XmlElement album = (XmlElement)node;
+                        NetAlbumItem item = new NetAlbumItem();
+                        item.NetAlbumIDProperty = ParseLong(album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_IDAttribute), 0);
+                        item.NetAlbumNameProperty = album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_NameAttribute);
+                        item.AuthrityProperty = (int)ParseLong(album.GetAttribute(XmlConstStringDefine.sNet_AlbumElement_AuthorityAttribute), 2);
+                        dataSource.DataSource.Add(item);
+                    }
                 }
+                s_DataSource = dataSource;
+                s_sDataSourcePath = sPath;
+                s_DataSourceFileTime = fileTime;
+                return dataSource;
             }
-            return dataSource;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -253,9 +252,7 @@ namespace Phoebe.Tests
             state.StatePhotoRuly = new PhotoRuly(PhotoSize.PHOTO4, 30.0, 80.0, true);
             state.CroppedState = CropType.SettingbyUser;
             // 照片显示为 1600 宽：裁剪框 (20, 20) 起，约 305 x 229 显示单位，即原图左上约 152 x 114 像素，全在红色一半
-            // 测试项目不引用 WindowsBase，Rect 经反射设置
-            PropertyInfo rectProperty = typeof(PhotoState).GetProperty("RelativewithCanvasRect");
-            rectProperty.SetValue(state, Activator.CreateInstance(rectProperty.PropertyType, 0.0, 0.0, 1600.0, 1200.0));
+            state.RelativewithCanvasRect = new System.Windows.Rect(0, 0, 1600, 1200);
             state.RecralativetoImageX = 20;
             state.RecralativetoImageY = 20;
 
@@ -273,6 +270,37 @@ namespace Phoebe.Tests
             Assert.Equal((int)state.StatePhotoRuly.PixelWidth, photo.CropPhotoImage.Width);
             Color blue = photo.CropPhotoImage.GetPixel(5, 5);
             Assert.True(blue.B > 200 && blue.R < 60, blue.ToString());
+        }
+
+        [Fact]
+        public void NetAlbumListIsReadForTheSignedInAccount()
+        {
+            string sAccount = "album_" + Guid.NewGuid().ToString("N") + "@mailhost.example";
+            string sCaches = Path.Combine(Path.Combine(Path.Combine(PhoebeGlobalUtil.GetAppDataPath(), "Users"), sAccount), "Caches");
+            Directory.CreateDirectory(sCaches);
+            File.WriteAllText(Path.Combine(sCaches, XmlConstStringDefine.sNet_AlbumListFileName),
+                "<NetAlbumList><Album id=\"11\" name=\"旅行\" authority=\"1\"><Photo id=\"501\" mfurl=\"http://photo.example/501.jpg\" /></Album>"
+                + "<Album id=\"12\" name=\"家人\" authority=\"0\" /></NetAlbumList>");
+            try
+            {
+                NetAlbumDataOperations.s_sAccountName = null;
+                Assert.Empty(NetAlbumDataOperations.GetNetAlbumDataSource().DataSource);
+
+                NetAlbumDataOperations.s_sAccountName = sAccount;
+                NetAlbumListDataSource albums = NetAlbumDataOperations.GetNetAlbumDataSource();
+                Assert.Equal(2, NetAlbumDataOperations.GetAlbumCount());
+                Assert.Equal("旅行", albums.DataSource[0].NetAlbumNameProperty);
+                Assert.Equal(1, albums.DataSource[0].AuthrityProperty);
+                Assert.Equal(12L, albums.DataSource[1].NetAlbumIDProperty);
+                Assert.Equal(11L, NetAlbumDataOperations.GetAlbumIDFromPhotoID(501));
+                Assert.Equal("http://photo.example/501.jpg", NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(501, XmlConstStringDefine.sNet_PhotoElement_MFURLAttribute));
+                Assert.Null(NetAlbumDataOperations.GetNetAlbumPhotoNodeAttribute(501, XmlConstStringDefine.sNet_PhotoElement_MFCACHEAttribute));
+            }
+            finally
+            {
+                NetAlbumDataOperations.s_sAccountName = null;
+                Directory.Delete(Path.GetDirectoryName(sCaches), true);
+            }
         }
     }
 }
