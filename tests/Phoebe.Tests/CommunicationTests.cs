@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Xml.Serialization;
 using Xunit;
@@ -56,7 +55,7 @@ namespace Phoebe.Tests
         [Fact]
         public void TryLoginAgainstSignInServer()
         {
-            int nPort = FreePort();
+            int nPort = PhoebeGlobalTests.GetFreePort();
             Process server = StartSignInServer(nPort);
             try
             {
@@ -160,15 +159,6 @@ namespace Phoebe.Tests
             LoginAssistant.UniqueInstance.TryLogin(sUser, sPassword, callback, callback);
             Assert.True(answered.WaitOne(20000));
             return answer;
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int nPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return nPort;
         }
 
         // python3 stubs/SignInServer/signin_server.py <port>, from the repository root

@@ -184,7 +184,7 @@ namespace Phoebe.Tests
             Assert.Contains("[ERROR] " + sMsg, sLog);
         }
 
-        private static int GetFreePort()
+        internal static int GetFreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
