@@ -10,7 +10,6 @@ namespace Com.Zenvalor.Phoebe.FManager
     public class Photo
     {
         private string m_sFilePath;
-        private AlbumType m_AlbumType;
         private string m_sFileName = string.Empty;
         private long m_lFileSize = 0;
         private DateTime m_FileDate = DateTime.MinValue;
@@ -18,7 +17,6 @@ namespace Com.Zenvalor.Phoebe.FManager
         public Photo(string sPath, AlbumType type)
         {
             m_sFilePath = sPath;
-            m_AlbumType = type;
             if (string.IsNullOrEmpty(sPath))
             {
                 return;
@@ -38,11 +36,6 @@ namespace Com.Zenvalor.Phoebe.FManager
             get { return m_sFilePath; }
         }
 
-        public AlbumType PhotoAlbumType
-        {
-            get { return m_AlbumType; }
-        }
-
         public string FileName
         {
             get { return m_sFileName; }
@@ -60,22 +53,22 @@ namespace Com.Zenvalor.Phoebe.FManager
     }
 
     /// <summary>
-    /// 加入编辑列表的照片
+    /// 正在编辑的照片
     /// </summary>
-    public class EditPhoto : Photo
+    public class CurrentEditPhoto : Photo
     {
-        public EditPhoto(string sPath, AlbumType type)
+        public CurrentEditPhoto(string sPath, AlbumType type)
             : base(sPath, type)
         {
         }
     }
 
     /// <summary>
-    /// 正在编辑的照片
+    /// 加入编辑列表的照片，显示时即为正在编辑的照片
     /// </summary>
-    public class CurrentEditPhoto : Photo
+    public class EditPhoto : CurrentEditPhoto
     {
-        public CurrentEditPhoto(string sPath, AlbumType type)
+        public EditPhoto(string sPath, AlbumType type)
             : base(sPath, type)
         {
         }
@@ -125,8 +118,7 @@ namespace Com.Zenvalor.Phoebe.FManager
                 {
                     return null;
                 }
-                EditPhoto photo = m_Photos[m_iIndex];
-                return new CurrentEditPhoto(photo.FilePath, photo.PhotoAlbumType);
+                return m_Photos[m_iIndex];
             }
         }
     }
