@@ -9,6 +9,7 @@ using Com.Zenvalor.Phoebe.FManager;
 using Com.Zenvalor.Phoebe.PhoebeGlobal;
 using Com.Zenvalor.Phoebe.PhoebeGlobalUI;
 using Com.Zenvalor.Phoebe.PhotoEdit;
+using Com.Zenvalor.Phoebe.PhotoEdit.CommonDialog;
 
 namespace Com.Zenvalor.Phoebe
 {
@@ -27,6 +28,7 @@ namespace Com.Zenvalor.Phoebe
         public static void Main(string[] args)
         {
             App app = new App();
+            app.ShutdownMode = ShutdownMode.OnMainWindowClose;
             app.Startup += (s, e) => app.OnStart(e.Args);
             app.Run();
         }
@@ -34,7 +36,7 @@ namespace Com.Zenvalor.Phoebe
         private void OnStart(string[] args)
         {
             UICaption caption = new UICaption();
-            caption.m_CloseButtonDelegate = new GlobalDelegateWithNoArgs(this.Shutdown);
+            caption.m_CloseButtonDelegate = new GlobalDelegateWithNoArgs(() => m_MainWindow.Close());
             DockPanel.SetDock(caption, Dock.Top);
             m_ContentGrid = new Grid();
             DockPanel panel = new DockPanel();
@@ -47,6 +49,7 @@ namespace Com.Zenvalor.Phoebe
             m_MainWindow.Height = 720;
             m_MainWindow.Content = panel;
             m_MainWindow.StateChanged += caption.OnWindowStateChanged;
+            m_MainWindow.Closing += MainWindow_Closing;
             // 没有托盘图标：托盘菜单也作主窗口的右键菜单，登录项才点得到
             m_MainWindow.ContextMenu = CreateTrayIconContextMenu();
             m_MainWindow.Resources["TrayIconContextMenu"] = m_MainWindow.ContextMenu;
@@ -87,12 +90,38 @@ namespace Com.Zenvalor.Phoebe
             MenuItem loginItem = new MenuItem { Header = "登录" };
             loginItem.Click += (s, e) => new LoginwithoutWindow().DoAutoLogin(false);
             MenuItem exitItem = new MenuItem { Header = "退出" };
-            exitItem.Click += (s, e) => Shutdown();
+            exitItem.Click += (s, e) => m_MainWindow.Close();
             menu.Items.Add(showItem);
             menu.Items.Add(editItem);
             menu.Items.Add(loginItem);
             menu.Items.Add(exitItem);
             return menu;
+        }
+
+        // 关闭主窗口时，编辑器有未保存的修改则像返回按钮一样询问：取消不关闭，保存则先保存
+        private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            foreach (UIElement child in m_ContentGrid.Children)
+            {
+                PhotoEditControl editor = child as PhotoEditControl;
+                if (editor == null || editor.HasSaved)
+                {
+                    continue;
+                }
+                EditAbortWindow editAbortWindow = new EditAbortWindow(editor.Filename);
+                editAbortWindow.Owner = m_MainWindow;
+                PhoebeGlobalUtil.AdjustWindowStartUpLocation(editAbortWindow);
+                editAbortWindow.ShowWindowAnimation();
+                if (editAbortWindow.ShowDialog() != true)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+                if (editAbortWindow.NeedSaveFile)
+                {
+                    editor.SaveCurrentEditFile();
+                }
+            }
         }
 
         private void BringWindowToTop()

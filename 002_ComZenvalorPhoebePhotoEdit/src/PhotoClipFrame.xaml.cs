@@ -348,6 +348,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         protected override void OnRender(DrawingContext drawingContext)
         {
             base.OnRender(drawingContext);
+            // 图像分辨率刚设置时裁剪框为空：不画
+            if (this.m_ClipRect.IsEmpty)
+            {
+                return;
+            }
             Rect rect = new Rect(0.0, 0.0, this.Width, this.Height);
             // Clamps a frame that spills past the control before drawing, and writes that back to
             // m_ClipRect. That can silently shrink the frame, and in ratio modes it can change the
