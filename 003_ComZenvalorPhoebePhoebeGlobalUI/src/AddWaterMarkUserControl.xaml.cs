@@ -47,6 +47,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
             set
             {
+                // A new text needs a new preview.
+                if (m_sWaterMarkText != value)
+                {
+                    m_IsNeedCalculateWaterMarkExample = true;
+                }
                 m_sWaterMarkText = value;
                 this.OnPropertyChanged("WaterMarkText");
             }
@@ -242,16 +247,11 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
             if (editTxtBox != null)
             {
-                // When the text has not changed since WaterMarkText was last set, the existing
-                // temp file is shown without encoding again.
-                if (this.WaterMarkText == editTxtBox.Text)
-                {
-                    m_IsNeedCalculateWaterMarkExample = false;
-                }
-                else
+                // When the preview was made for the text in the box, the existing temp file is
+                // shown without encoding again; a new text marks the preview for encoding.
+                if (this.WaterMarkText != editTxtBox.Text)
                 {
                     WaterMarkText = editTxtBox.Text;
-                    m_IsNeedCalculateWaterMarkExample = true;
                 }
             }
 
@@ -309,6 +309,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
                     try
                     {
                         File.Move(resizeFilePath[0], sTempResizeImagePath);
+                        m_IsNeedCalculateWaterMarkExample = false;
                     }
                     catch (Exception)
                     {
@@ -378,8 +379,6 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             }
 
             PART_AddTextWaterMarkComboBox.Items.Clear();
-            // The list was just cleared, so this runs before any item exists.
-            PART_AddTextWaterMarkComboBox.SelectedIndex = 0;
             AddWaterMarkAssistant.UniqueInstance.LoadUsedWaterMarkText(LoginAccountName);
             int i;
             
@@ -421,7 +420,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             }
 
             PART_AddTextWaterMarkComboBox.Items.Add(LoginAccountName);
-            
+            // The list is filled, so the first item can be selected.
+            PART_AddTextWaterMarkComboBox.SelectedIndex = 0;
         }
 
         /// <summary>
