@@ -76,12 +76,17 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
           num1 = this.Width / 2.0 + this.m_relativetoCanvasRect.Width / 2.0 - rect.Width;
         else if (flag2)
           num1 = this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
+        // The clamped value is a left position; an element anchored by Right gets it as its offset.
+        if ((flag1 || flag2) && !this.modifyLeftOffset)
+          num1 = this.ActualWidth - num1 - rect.Width;
         bool flag3 = rect.Y > this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
         bool flag4 = rect.Y + rect.Height < this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0;
         if (flag3)
           num2 = this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
         else if (flag4)
           num2 = this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0 - rect.Height;
+        if ((flag3 || flag4) && !this.modifyTopOffset)
+          num2 = this.ActualHeight - num2 - rect.Height;
       }
       if (this.modifyLeftOffset)
         Canvas.SetLeft(this.ElementBeingDragged, num1);
@@ -106,7 +111,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       double y = 0.0;
       // Only the first child is arranged, and only while a drag is in progress; otherwise the
       // children keep their last arrangement.
-      if (Children[0] != null && ElementBeingDragged != null)
+      if (Children.Count > 0 && Children[0] != null && ElementBeingDragged != null)
       {
         if (!double.IsNaN(Canvas.GetTop(ElementBeingDragged)))
           y = Canvas.GetTop(Children[0]);

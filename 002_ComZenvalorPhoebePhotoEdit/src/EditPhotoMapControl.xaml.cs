@@ -60,11 +60,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             }
             PART_ImageMap.Source = imageSource;
 
-            // This centres the thumbnail using ActualWidth and ActualHeight, which stay 0 until
-            // layout has run. Called before that, the offsets come out negative. For example, a
-            // 182-wide image gets a left of -91.
-            double imageLeft = (PART_EditPhotoMapCanvas.ActualWidth - PART_ImageMap.Width) / 2;
-            double imageTop = (PART_EditPhotoMapCanvas.ActualHeight - PART_ImageMap.Height) / 2;
+            // This centres the thumbnail on the canvas size, which is fixed, so it holds also
+            // before layout has run or while the map is collapsed.
+            double imageLeft = (m_iCanvasWidth - PART_ImageMap.Width) / 2;
+            double imageTop = (m_iCanvasHeight - PART_ImageMap.Height) / 2;
             Canvas.SetLeft(PART_ImageMap, imageLeft);
             Canvas.SetTop(PART_ImageMap, imageTop);
         }

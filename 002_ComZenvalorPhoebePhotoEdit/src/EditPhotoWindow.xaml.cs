@@ -153,6 +153,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             catch(Exception ex)
             {
                 PhoebeGlobalTrace.WriteMsgLog(ex.Message, true);
+                // 初始化失败时关闭窗口
+                this.Close();
             }
         }
 
@@ -524,11 +526,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             try
             {
                 JpegBitmapEncoder pngAddFrame = new JpegBitmapEncoder();
-                System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Create);
-                pngAddFrame.Frames.Add(BitmapFrame.Create(cBitMap));
-                pngAddFrame.QualityLevel = 85;
-                pngAddFrame.Save(fs);
-                fs.Close();
+                using (System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Create))
+                {
+                    pngAddFrame.Frames.Add(BitmapFrame.Create(cBitMap));
+                    pngAddFrame.QualityLevel = 85;
+                    pngAddFrame.Save(fs);
+                }
                 return true;
 
             }
@@ -605,7 +608,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                         {
                             EditSliderControl.Value = value;
                             EditSliderControl.Minimum = 100;
-                            maxRatio = m_currentCropPhoto.OriSize.Width / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelHeight < m_currentCropPhoto.OriSize.Height / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelWidth ? m_currentCropPhoto.OriSize.Height / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelHeight * 100 : m_currentCropPhoto.OriSize.Width / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelWidth * 100;
+                            maxRatio = m_currentCropPhoto.OriSize.Height / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelHeight < m_currentCropPhoto.OriSize.Width / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelWidth ? m_currentCropPhoto.OriSize.Height / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelHeight * 100 : m_currentCropPhoto.OriSize.Width / m_currentCropPhoto.CropPhotoState.StatePhotoRuly.PixelWidth * 100;
                             EditSliderControl.Maximum = maxRatio;
                             return;
                         }
@@ -650,6 +653,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             catch (Exception ex)
             {
                 PhoebeGlobalTrace.WriteMsgLog(ex.Message, true);
+            }
+            finally
+            {
+                // 值未变时没有 ValueChanged 事件, 在此恢复用户拖动的标志
+                bSilderChangebyUser = true;
             }
         }
 
@@ -799,6 +807,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             catch (Exception ex)
             {
                 PhoebeGlobalTrace.WriteMsgLog(ex.Message, true);
+                // 初始化失败时关闭窗口
+                this.Close();
             }
         }
         #endregion

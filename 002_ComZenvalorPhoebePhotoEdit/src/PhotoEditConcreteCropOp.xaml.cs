@@ -243,6 +243,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 string temp = m_WidthBox.Text;
                 m_WidthBox.Text = m_HeightBox.Text;
                 m_HeightBox.Text = temp;
+                // The swapped sizes are clamped to the image, as typing them would be.
+                int width, height;
+                if (int.TryParse(m_WidthBox.Text, out width) && width > m_MaxCropWidth)
+                {
+                    m_WidthBox.Text = m_MaxCropWidth.ToString();
+                }
+                if (int.TryParse(m_HeightBox.Text, out height) && height > m_MaxCropHeight)
+                {
+                    m_HeightBox.Text = m_MaxCropHeight.ToString();
+                }
                 RaiseCropSizeChangedEvent();
             }
         }
@@ -315,13 +325,13 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     ratioScale = 1;
                     break;
                 case CropMode.FourToThree:
-                    ratioScale = 1.333333;
+                    ratioScale = 4.0 / 3.0;
                     break;
                 case CropMode.ThreeToTwo:
                     ratioScale = 3.0f / 2.0f;
                     break;
                 case CropMode.SixteenToNine:
-                    ratioScale = 1.777777;
+                    ratioScale = 16.0 / 9.0;
                     break;
             }
             if (ratioScale != 0)
@@ -395,7 +405,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             int width;
             string original = m_HeightBox.Text;
             string heightText = this.m_HeightBox.Text;
-            if (!int.TryParse(heightText, out height))
+            // A pasted negative number is refused like any other text that is no size.
+            if (!int.TryParse(heightText, out height) || height < 0)
             {
                 height = 0;
                 this.m_HeightBox.Text = "0";
@@ -460,7 +471,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             int width;
             string original = m_WidthBox.Text;
             string widthText = this.m_WidthBox.Text;
-            if (!int.TryParse(widthText, out width))
+            if (!int.TryParse(widthText, out width) || width < 0)
             {
                 width = 0;
                 this.m_WidthBox.Text = "0";

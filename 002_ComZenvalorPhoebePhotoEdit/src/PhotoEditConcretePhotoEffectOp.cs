@@ -130,10 +130,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // full photo.
             CalculateThumbnailSize(bitmap.Width, bitmap.Height, out thumbnailWidth, out thumbnailHeight);
             System.Drawing.Bitmap ResizeBitmap = new System.Drawing.Bitmap(thumbnailWidth, thumbnailHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(ResizeBitmap);
-            g.DrawImage(bitmap, 0, 0, thumbnailWidth, thumbnailHeight);
             // Graphics holds native resources, so it is released as soon as the resize is drawn.
-            g.Dispose();
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(ResizeBitmap))
+            {
+                g.DrawImage(bitmap, 0, 0, thumbnailWidth, thumbnailHeight);
+            }
 
             System.Drawing.Bitmap operationBitmap ;
 
@@ -146,6 +147,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             ImageProcessWrapper.AutoAdjustLevels(operationBitmap);
             // The order of Items.Add below is the order the previews appear in the list.
             Lucky.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Lucky);
 
             QuickPhotoEffectSetDataSource SkinWhite = new QuickPhotoEffectSetDataSource();
@@ -153,6 +155,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.SkinEnhance(operationBitmap);
             SkinWhite.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(SkinWhite);
 
             QuickPhotoEffectSetDataSource Dreamy = new QuickPhotoEffectSetDataSource();
@@ -160,6 +163,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.SoftGlower(operationBitmap);
             Dreamy.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Dreamy);
 
             QuickPhotoEffectSetDataSource Studio = new QuickPhotoEffectSetDataSource();
@@ -167,6 +171,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.Studio(operationBitmap);
             Studio.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Studio);
 
             QuickPhotoEffectSetDataSource Lomo = new QuickPhotoEffectSetDataSource();
@@ -174,6 +179,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.Lomo(operationBitmap);
             Lomo.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Lomo);
 
             QuickPhotoEffectSetDataSource Reversal = new QuickPhotoEffectSetDataSource();
@@ -181,6 +187,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.NegativePrint(operationBitmap);
             Reversal.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Reversal);
 
             QuickPhotoEffectSetDataSource RestoreOld = new QuickPhotoEffectSetDataSource();
@@ -188,6 +195,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.Retro(operationBitmap);
             RestoreOld.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(RestoreOld);
 
             QuickPhotoEffectSetDataSource BlackAndWhite = new QuickPhotoEffectSetDataSource();
@@ -195,6 +203,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.Grayscale(operationBitmap);
             BlackAndWhite.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(BlackAndWhite);
 
             QuickPhotoEffectSetDataSource Sketch = new QuickPhotoEffectSetDataSource();
@@ -202,6 +211,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.Sketch(operationBitmap);
             Sketch.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(Sketch);
 
             QuickPhotoEffectSetDataSource OldPhoto = new QuickPhotoEffectSetDataSource();
@@ -209,7 +219,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             operationBitmap = (System.Drawing.Bitmap)ResizeBitmap.Clone();
             ImageProcessWrapper.OldPhoto(operationBitmap);
             OldPhoto.EffectImg = PhoebeGlobalUtil.ConvertBitmapToBitmapSource(operationBitmap);
+            operationBitmap.Dispose();
             m_PhotoEffectListBox.Items.Add(OldPhoto);
+            // Each preview holds its own copy of the pixels, so the bitmaps are released.
+            ResizeBitmap.Dispose();
         }
 
         /// <summary>
@@ -235,13 +248,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // Example: 4000x2000 (ratio 2.0) gives 74 wide by 37 high.
                 thumbnailWidth = containerWidth;
-                thumbnailHeight = (int)(thumbnailWidth / widthHeightRatio);
+                // A very wide strip keeps at least one pixel of height.
+                thumbnailHeight = Math.Max(1, (int)(thumbnailWidth / widthHeightRatio));
             }
             else
             {
                 // Example: 3000x3000 (ratio 1.0) gives 56 wide by 56 high.
                 thumbnailHeight = containerHeight;
-                thumbnailWidth = (int)(thumbnailHeight * widthHeightRatio);
+                thumbnailWidth = Math.Max(1, (int)(thumbnailHeight * widthHeightRatio));
             }
         }
 

@@ -179,16 +179,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 string sTempText;
                 if (txtBox.SelectionLength > 0)
                 {
-                    // Replace swaps every occurrence of the selected text, not only the selection,
-                    // so the value checked can differ from what the box ends up showing.
-                    sTempText = txtBox.Text.Replace(txtBox.SelectedText, e.Text);
+                    // Only the selection is replaced, as the box will show it.
+                    sTempText = txtBox.Text.Remove(txtBox.SelectionStart, txtBox.SelectionLength).Insert(txtBox.SelectionStart, e.Text);
                 }
                 else
                 {
-                    sTempText = txtBox.Text + e.Text;
+                    sTempText = txtBox.Text.Insert(txtBox.CaretIndex, e.Text);
                 }
-                int iValue = int.Parse(sTempText);
-                if (iValue > MaxSize)
+                // Pasted text that is no number is left to the TextChanged handlers.
+                int iValue;
+                if (int.TryParse(sTempText, out iValue) && iValue > MaxSize)
                 {
                     if (txtBox.Name == "PART_WidthTxtBox")
                     {
@@ -227,7 +227,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         }
         private void DoHeightTextChangedByLocked()
         {
-            int iHeight = int.Parse(m_HeightTxtBox.Text);
+            // Pasted text that is no number reads as 0 and gets the minimum tip.
+            int iHeight;
+            int.TryParse(m_HeightTxtBox.Text, out iHeight);
             // Skips work when the height is already the stored value, for example right after this
             // method or UpdateDataToUI set it.
             if (m_ModifyPhotoSize.Height == iHeight)
@@ -277,7 +279,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             // Mirror of the height path with width leading: width 250 of original 1000x600 gives
             // percent 25 and height 250 * 600 / 1000 = 150.
-            int iWidth = int.Parse(m_WidthTxtBox.Text);
+            int iWidth;
+            int.TryParse(m_WidthTxtBox.Text, out iWidth);
             if (iWidth == m_ModifyPhotoSize.Width)
             {
                 return;
@@ -318,8 +321,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // The typed percent is clamped, written back with the caret moved to the end, and
                 // width and height follow it; e.g. 50% of 1024x768 gives 512 x 384.
-                int iTempPersent = int.Parse(m_SizePercentTxtBox.Text);
-                if (iTempPersent == m_CurrentPersent)
+                int iTempPersent;
+                if (!int.TryParse(m_SizePercentTxtBox.Text, out iTempPersent) || iTempPersent == m_CurrentPersent)
                 {
                     return;
                 }
@@ -382,9 +385,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="e"></param>
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Setting the slider to 100 fires SizeSlider_ValueChanged, which resets the size to
-            // 100% before the next line copies the original size.
+            // Setting the slider to 100 fires SizeSlider_ValueChanged only when it was elsewhere,
+            // so the percent is reset here too before the next line copies the original size.
             m_SizeSlider.Value = 100;
+            m_CurrentPersent = 100;
             m_ModifyPhotoSize = m_OrignPhotoSize;
             UpdateDataToUI();
             m_lockToggleButton.IsChecked = true;
@@ -446,8 +450,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         }
         
         /// <summary>
-        /// Checks emptiness first so int.Parse never sees an empty string, then the width and
-        /// height limits in that order, with one tip at a time.
+        /// Checks emptiness first, then the width and height limits in that order, with one tip
+        /// at a time.
         /// </summary>
         private bool ValidateData()
         {
@@ -461,8 +465,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_SizeAdjust_HeightTextEmpty"), m_HeightTxtBox);
                 return false;
             }
-            m_ModifyPhotoSize.Width     = int.Parse(m_WidthTxtBox.Text);
-            m_ModifyPhotoSize.Height    = int.Parse(m_HeightTxtBox.Text);
+            // Pasted text that is no number reads as 0 and gets the minimum tip.
+            int iWidth, iHeight;
+            int.TryParse(m_WidthTxtBox.Text, out iWidth);
+            int.TryParse(m_HeightTxtBox.Text, out iHeight);
+            m_ModifyPhotoSize.Width     = iWidth;
+            m_ModifyPhotoSize.Height    = iHeight;
             if (m_ModifyPhotoSize.Width > MaxSize)
             {
                 ShowWidthMaxTip();

@@ -285,7 +285,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         if (!nullable.GetValueOrDefault() || !nullable.HasValue)
           return;
         string fileName = saveFileDialog.FileName;
-        this.m_PhotoEditShowAreaControl.SaveBitmap(this.m_PhotoEditShowAreaControl.GetShowBitMap(), fileName);
+        if (!this.m_PhotoEditShowAreaControl.SaveBitmap(this.m_PhotoEditShowAreaControl.GetShowBitMap(), fileName))
+          return;
         this.m_bHaveSaved = true;
       }
       catch (Exception ex)

@@ -365,9 +365,17 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
 
             // The display loads from the source path, while undo history starts from the temporary
             // copy.
-            DisplayPhoto(sFilePath);
-            // An existing manager is kept, so its history carries on; InitImageFromPhoebeView
-            // clears it first to start a fresh history.
+            if (!DisplayPhoto(sFilePath))
+            {
+                return;
+            }
+            // The temporary directory was wiped above, so an existing manager's history points at
+            // removed files; the history starts again from the new first copy.
+            if (m_editImageManager != null)
+            {
+                m_editImageManager.ClearAllData();
+                m_editImageManager = null;
+            }
             if (m_editImageManager == null)
             {
                 EditImageStruct editImageStruct = new EditImageStruct();
@@ -386,8 +394,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         /// <summary>
         /// function of DisplayPhoto
         /// </summary>
-        private void DisplayPhoto(string sFilePath)
+        /// <returns>false when the photo could not be loaded</returns>
+        private bool DisplayPhoto(string sFilePath)
         {
+            bool bDisplayed = false;
             // The null check on method is always true here; the delegate runs through the
             // application dispatcher at Normal priority, showing the wait cursor while the image
             // loads.
@@ -405,17 +415,20 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
                         {
                             this.m_ShowEditImageControl.LoadImage(new Uri(sFilePath));
                         }
-                        catch(Exception )
+                        catch(Exception ex)
                         {
+                            PhoebeGlobalTrace.WriteMsgLog("DisplayPhoto:" + ex.Message, false);
                             Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Arrow;
                             return ;
                         }
+                        bDisplayed = true;
                         this.CalculateShowImageData();
                         Application.Current.MainWindow.Cursor = System.Windows.Input.Cursors.Arrow;
                     };
                 }
                 PhoebeGlobalUtil.Invoke_s(dispatcher, priority, method);
             }
+            return bDisplayed;
         }
 
         /// <summary>

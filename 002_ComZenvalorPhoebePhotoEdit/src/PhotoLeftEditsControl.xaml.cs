@@ -264,11 +264,13 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="e"></param>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Each Loaded calls InitAllControll, which adds new children every time, so a second
-            // load leaves each panel with two children and the Count == 1 checks elsewhere then
-            // fail.
+            // The operation controls are added on the first Loaded only; a second Loaded keeps
+            // them, so each panel holds one child for the Count == 1 checks elsewhere.
             m_contentLoaded = true;
-            InitAllControll();
+            if (null == m_photoEditConcreteCropOp)
+            {
+                InitAllControll();
+            }
         }
 
         /// <summary>

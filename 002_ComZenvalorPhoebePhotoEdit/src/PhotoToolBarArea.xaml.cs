@@ -101,8 +101,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
             #region Loaded
             /// <summary>
-            /// Missing parts are skipped rather than failing. A second call would subscribe the
-            /// handlers again and fire each click twice.
+            /// Missing parts are skipped rather than failing. Each handler is removed before it is
+            /// added, so a second call does not fire each click twice.
             /// </summary>
             public override void OnApplyTemplate()
             {
@@ -112,17 +112,18 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 m_RedoButtonItem = this.FindName("PART_ReDoBtn") as ButtonItem;
                 m_OrginPhotoButtonItem = this.FindName("PART_OrginalPhotoBtn") as ButtonItem;
             
-                // Subscribed here rather than in the constructor, so it is added again on every
-                // template application.
+                this.Loaded -= OnLoaded;
                 this.Loaded += OnLoaded;
  
                 if (m_SaveButtonItem != null)
                 {
+                    m_SaveButtonItem.Click -= SaveButtonItem_Click;
                     m_SaveButtonItem.Click += SaveButtonItem_Click;
                 }
             
                 if (m_SaveAsButtonItem != null)
                 {
+                    m_SaveAsButtonItem.Click -= SaveAsButtonItem_Click;
                     m_SaveAsButtonItem.Click += SaveAsButtonItem_Click;
                 }
             
@@ -131,6 +132,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // Undo, redo and original start disabled until the owner reports that there is
                     // history to act on.
                     m_UndoButtonItem.IsEnabled = false;
+                    m_UndoButtonItem.Click -= UndoButtonItem_Click;
                     m_UndoButtonItem.Click += UndoButtonItem_Click;
 
                 }
@@ -138,6 +140,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (m_RedoButtonItem != null)
                 {
                     m_RedoButtonItem.IsEnabled = false;
+                    m_RedoButtonItem.Click -= RedoButtonItem_Click;
                     m_RedoButtonItem.Click += RedoButtonItem_Click;
 
                 }
@@ -145,6 +148,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (m_OrginPhotoButtonItem != null)
                 {
                     m_OrginPhotoButtonItem.IsEnabled = false;
+                    m_OrginPhotoButtonItem.Click -= OrginPhotoButtonItem_Click;
                     m_OrginPhotoButtonItem.Click += OrginPhotoButtonItem_Click;
 
                 }

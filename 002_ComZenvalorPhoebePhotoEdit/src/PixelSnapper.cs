@@ -43,9 +43,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                         offset.X = finalSize.Width - frameEle.Margin.Right - desiredSize.Width;
                         break;
                     case HorizontalAlignment.Center:
-                        // Centering uses this decorator's own margins, e.g. a width of 200, a
-                        // desired width of 100 and margins of 10 and 0 give (200-100+10)/2 = 55.
-                        offset.X = (finalSize.Width - desiredSize.Width+this.Margin.Left-this.Margin.Right) / 2;
+                        // Centering uses the child's margins, as the other alignments do, e.g. a
+                        // width of 200, a desired width of 100 and margins of 10 and 0 give
+                        // (200-100+10)/2 = 55.
+                        offset.X = (finalSize.Width - desiredSize.Width+frameEle.Margin.Left-frameEle.Margin.Right) / 2;
                         break;
                 }
  
@@ -60,7 +61,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                         offset.Y = finalSize.Height - frameEle.Margin.Bottom - desiredSize.Height;
                         break;
                     case VerticalAlignment.Center:
-                        offset.Y = (finalSize.Height - desiredSize.Height+this.Margin.Top-this.Margin.Bottom) / 2;
+                        offset.Y = (finalSize.Height - desiredSize.Height+frameEle.Margin.Top-frameEle.Margin.Bottom) / 2;
                         break;
                 }
             }

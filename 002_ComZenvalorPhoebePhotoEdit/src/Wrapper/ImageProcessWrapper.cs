@@ -31,14 +31,17 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The stride is passed separately from the width because rows are addressed by
-                // stride. At 4 bytes per pixel no row padding is needed, so a 101-pixel row has a
-                // stride of 404 bytes.
-                res = ImageProcessNativeMethods.AdjustBrightness( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, level );
+                    // The stride is passed separately from the width because rows are addressed by
+                    // stride. At 4 bytes per pixel no row padding is needed, so a 101-pixel row has a
+                    // stride of 404 bytes.
+                    res = ImageProcessNativeMethods.AdjustBrightness( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, level );
                 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("AdjustBrightness", ex);
@@ -60,13 +63,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
 
-                // Hue, saturation and brightness are forwarded without clamping. Keeping them
-                // within the documented ranges is up to the caller.
-                res = ImageProcessNativeMethods.AdjustHSB( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, hue, saturation, brightness);
+                    // Hue, saturation and brightness are forwarded without clamping. Keeping them
+                    // within the documented ranges is up to the caller.
+                    res = ImageProcessNativeMethods.AdjustHSB( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, hue, saturation, brightness);
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("AdjustHSB", ex);
@@ -86,13 +92,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
                 
-                // The contrast delta is forwarded without clamping to its documented range of -100
-                // to 100.
-                res = ImageProcessNativeMethods.AdjustContrast( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, detal );
+                    // The contrast delta is forwarded without clamping to its documented range of -100
+                    // to 100.
+                    res = ImageProcessNativeMethods.AdjustContrast( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, detal );
                 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("AdjustContrast", ex);
@@ -112,12 +121,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The percent is forwarded as is. This wrapper does not check it for range.
-                res = ImageProcessNativeMethods.Sharpen( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, sharpenPercent );
+                    // The percent is forwarded as is. This wrapper does not check it for range.
+                    res = ImageProcessNativeMethods.Sharpen( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, sharpenPercent );
                 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Sharpen", ex);
@@ -136,13 +148,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The effect parameters are fixed here, so every call applies the same smoothing
-                // strength.
-                res = ImageProcessNativeMethods.SkinEnhance( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 207, 208, 209, 0.3, 0.5 );
+                    // The effect parameters are fixed here, so every call applies the same smoothing
+                    // strength.
+                    res = ImageProcessNativeMethods.SkinEnhance( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 207, 208, 209, 0.3, 0.5 );
                 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("SkinEnhance", ex);
@@ -161,12 +176,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // This wrapper calls the native Lomo2 routine, not a routine named Lomo.
-                res = ImageProcessNativeMethods.Lomo2( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
+                    // This wrapper calls the native Lomo2 routine, not a routine named Lomo.
+                    res = ImageProcessNativeMethods.Lomo2( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
                 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Lomo", ex);
@@ -185,11 +203,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
 
-                res = ImageProcessNativeMethods.Grayscale( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
+                    res = ImageProcessNativeMethods.Grayscale( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Grayscale", ex);
@@ -208,11 +229,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                res = ImageProcessNativeMethods.OldPhoto( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
+                    res = ImageProcessNativeMethods.OldPhoto( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("OldPhoto", ex);
@@ -231,12 +255,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The glow strength is fixed at 2.0 and is not exposed to callers.
-                res = ImageProcessNativeMethods.SoftGlower( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 2.0f);
+                    // The glow strength is fixed at 2.0 and is not exposed to callers.
+                    res = ImageProcessNativeMethods.SoftGlower( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 2.0f);
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("SoftGlower", ex);
@@ -255,12 +282,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The studio tone parameters are fixed, so callers cannot tune the effect.
-                res = ImageProcessNativeMethods.Studio( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 255, 144, 30, 0.2, 0.1 );
+                    // The studio tone parameters are fixed, so callers cannot tune the effect.
+                    res = ImageProcessNativeMethods.Studio( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 255, 144, 30, 0.2, 0.1 );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Studio", ex);
@@ -279,13 +309,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The three per-call factors are fixed, so the negative-print look is the same for
-                // every image.
-                res = ImageProcessNativeMethods.NegativePrint( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 0.5f, 0.3f, 0.4f );
+                    // The three per-call factors are fixed, so the negative-print look is the same for
+                    // every image.
+                    res = ImageProcessNativeMethods.NegativePrint( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 0.5f, 0.3f, 0.4f );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("NegativePrint", ex);
@@ -304,11 +337,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                res = ImageProcessNativeMethods.AutoAdjustLevels( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
+                    res = ImageProcessNativeMethods.AutoAdjustLevels( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("AutoAdjustLevels", ex);
@@ -327,12 +363,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The retro strength is fixed at 0.8 and is not exposed to callers.
-                res = ImageProcessNativeMethods.Retro( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 0.8f );
+                    // The retro strength is fixed at 0.8 and is not exposed to callers.
+                    res = ImageProcessNativeMethods.Retro( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 0.8f );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Retro", ex);
@@ -351,12 +390,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The sketch settings are fixed, so every call produces the same sketch style.
-                res = ImageProcessNativeMethods.Sketch( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 22, true);
+                    // The sketch settings are fixed, so every call produces the same sketch style.
+                    res = ImageProcessNativeMethods.Sketch( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, 22, true);
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Sketch", ex);
@@ -377,11 +419,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
                 // dstBitmap must already have the target size, because the whole source is scaled
                 // to fill it. For example, 800x600 drawn into a 400x300 destination is halved on
                 // each axis.
-                System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage( dstBitmap );
-                graph.DrawImage( srcBitmap, 0, 0, dstBitmap.Width, dstBitmap.Height );
                 // The Graphics object holds a GDI+ handle, so it is released as soon as drawing
-                // ends.
-                graph.Dispose();
+                // ends, also when drawing throws.
+                using( System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage( dstBitmap ) ){
+                    graph.DrawImage( srcBitmap, 0, 0, dstBitmap.Width, dstBitmap.Height );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Resample", ex);
@@ -402,13 +444,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
             try{
                 // lock bitmap
                 System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits( new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                try{
     
-                // The bool is passed through unchanged. Per the parameter doc, true selects a
-                // horizontal mirror and false a vertical one.
-                res = ImageProcessNativeMethods.Mirror( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, horOrVer );
+                    // The bool is passed through unchanged. Per the parameter doc, true selects a
+                    // horizontal mirror and false a vertical one.
+                    res = ImageProcessNativeMethods.Mirror( bitmapData.Scan0, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bpp, horOrVer );
 
-                // unlock bitmap
-                bitmap.UnlockBits( bitmapData );
+                }finally{
+                    // unlock bitmap, also when the native routine throws
+                    bitmap.UnlockBits( bitmapData );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Mirror", ex);
@@ -427,15 +472,15 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit.Wrapper
         {   
             bool res = true;
             try{
-                System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage( dstBitmap );
-                // The crop size is set by dstBitmap itself. The source rectangle starting at
-                // (startX, startY) with the destination's width and height is copied 1:1 in pixel
-                // units. For example, start (100, 50) with a 200x150 destination copies source
-                // columns 100 to 299 and rows 50 to 199.
-                graph.DrawImage( srcBitmap, new System.Drawing.Rectangle(0, 0, dstBitmap.Width, dstBitmap.Height),
-                    startX, startY, dstBitmap.Width, dstBitmap.Height,
-                    System.Drawing.GraphicsUnit.Pixel );
-                graph.Dispose();
+                using( System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage( dstBitmap ) ){
+                    // The crop size is set by dstBitmap itself. The source rectangle starting at
+                    // (startX, startY) with the destination's width and height is copied 1:1 in pixel
+                    // units. For example, start (100, 50) with a 200x150 destination copies source
+                    // columns 100 to 299 and rows 50 to 199.
+                    graph.DrawImage( srcBitmap, new System.Drawing.Rectangle(0, 0, dstBitmap.Width, dstBitmap.Height),
+                        startX, startY, dstBitmap.Width, dstBitmap.Height,
+                        System.Drawing.GraphicsUnit.Pixel );
+                }
             }catch( System.Exception ex ){
                 res = false;
                 ExceptionLog("Clip", ex);
