@@ -523,8 +523,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 PhotoMapControl.CalculateRectangle(ActualWidth, ActualHeight, m_ImageContentSize.Width, 
                     m_ImageContentSize.Height, Canvas.GetLeft(ShowImage), Canvas.GetTop(ShowImage));
                 // The mini-map is docked to the bottom-right corner by using its rendered size; a
-                // map that was collapsed is laid out first, so that size is not zero.
-                PhotoMapControl.UpdateLayout();
+                // map that was collapsed has no size yet and is laid out first.
+                if (PhotoMapControl.ActualWidth == 0)
+                {
+                    PhotoMapControl.UpdateLayout();
+                }
                 double left = this.ActualWidth - PhotoMapControl.ActualWidth;
                 double top = this.ActualHeight - PhotoMapControl.ActualHeight;
                 Canvas.SetLeft(PhotoMapControl, left);

@@ -374,15 +374,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             if (m_editImageManager != null)
             {
                 m_editImageManager.ClearAllData();
-                m_editImageManager = null;
             }
-            if (m_editImageManager == null)
-            {
-                EditImageStruct editImageStruct = new EditImageStruct();
-                editImageStruct.m_sPath = tempImagePath;
-                editImageStruct.m_dCurrentScale = m_EditCanvas.CurrentScale;
-                this.m_editImageManager = new EditImgManager(editImageStruct);
-            }
+            EditImageStruct editImageStruct = new EditImageStruct();
+            editImageStruct.m_sPath = tempImagePath;
+            editImageStruct.m_dCurrentScale = m_EditCanvas.CurrentScale;
+            this.m_editImageManager = new EditImgManager(editImageStruct);
 
 
             RoutedEventArgs e = new RoutedEventArgs(PhotoEvents.InitShowPhotoCompletedEvent);
