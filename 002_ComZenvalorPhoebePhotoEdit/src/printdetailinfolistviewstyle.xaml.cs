@@ -30,7 +30,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     feilds[4].Width = value + 20;
                 }
             }
-            if (gridPanel != null)
+            if (gridPanel != null && feilds.Count >= 5)
             {
                 // The panel is given the column width so its content lines up with the header.
                 gridPanel.Width = feilds[4].Width;
