@@ -81,7 +81,6 @@ namespace Com.Zenvalor.Phoebe.Communication
             {
 
                 Dispatcher UIdispather = System.Windows.Application.Current.Dispatcher;
-                int MenuPriority = (int)DispatcherPriority.Send;
                 if(LoadMenu==null)
                     LoadMenu = delegate()
                     {
@@ -96,7 +95,7 @@ namespace Com.Zenvalor.Phoebe.Communication
 
                     };
 
-                UIdispather.BeginInvoke((DispatcherPriority)MenuPriority, LoadMenu);
+                UIdispather.BeginInvoke(DispatcherPriority.Send, LoadMenu);
             }
             else
             {
