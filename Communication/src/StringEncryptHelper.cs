@@ -16,23 +16,23 @@ namespace Com.Zenvalor.Phoebe.Communication
             byte[] code_key = new byte[24];
          
             m_sOriginalKey.CopyTo(code_key, 0);
-            string sReceiverPswd;
+            string sKeyFactor;
             //Username factor contains basedomain,it should
             if (factor.Contains("@"))
             {
-                sReceiverPswd = factor.Substring(0, factor.IndexOf('@'));
+                sKeyFactor = factor.Substring(0, factor.IndexOf('@'));
             }
             else
             {
-                sReceiverPswd = factor;
+                sKeyFactor = factor;
             }
             //encode factor is longer than 24
-            if (sReceiverPswd.Length > 24)
+            if (sKeyFactor.Length > 24)
             {
-                sReceiverPswd = sReceiverPswd.Substring(0, 24);
+                sKeyFactor = sKeyFactor.Substring(0, 24);
             }
             int i = 0;
-            foreach (char c in sReceiverPswd)
+            foreach (char c in sKeyFactor)
             {
                 code_key[i++] ^= ((byte)c);
             }
@@ -70,25 +70,25 @@ namespace Com.Zenvalor.Phoebe.Communication
 
             byte[] code_key = new byte[24];
             m_sOriginalKey.CopyTo(code_key, 0);
-            string sReceiverPswd;
+            string sKeyFactor;
 
             if (factor.Contains("@"))
             {
-                sReceiverPswd = factor.Substring(0, factor.IndexOf('@'));
+                sKeyFactor = factor.Substring(0, factor.IndexOf('@'));
             }
             else
             {
-                sReceiverPswd = factor;
+                sKeyFactor = factor;
             }
             //encode key is longer than 24
-            if (sReceiverPswd.Length > 24)
+            if (sKeyFactor.Length > 24)
             {
-                sReceiverPswd = sReceiverPswd.Substring(0, 24);
+                sKeyFactor = sKeyFactor.Substring(0, 24);
             }
             
 
             int i = 0;
-            foreach (char c in sReceiverPswd)
+            foreach (char c in sKeyFactor)
             {
                 code_key[i++] ^= ((byte)c);
             }
