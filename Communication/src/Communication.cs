@@ -71,15 +71,15 @@ namespace Com.Zenvalor.Phoebe.Communication
     public class LoginErrorArgs : DelegateBasePostArgs
     {
         public string m_sGuid;
-        public ErrorCode m_sErrorCode;
+        public ErrorCode m_errorCode;
 
         /// <summary>
         /// The guid ties this error to the login request that failed.
         /// </summary>
-        public LoginErrorArgs(string sGuid, ErrorCode sErrorCode)
+        public LoginErrorArgs(string sGuid, ErrorCode errorCode)
         {
             m_sGuid = sGuid;
-            m_sErrorCode = sErrorCode;
+            m_errorCode = errorCode;
         }
     }
 

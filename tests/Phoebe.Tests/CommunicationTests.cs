@@ -69,7 +69,7 @@ namespace Phoebe.Tests
                 Assert.Equal("demo", NetAlbumDataOperations.s_sAccountName);
 
                 LoginErrorArgs wrong = Assert.IsType<LoginErrorArgs>(Login("demo", "wrong"));
-                Assert.Equal(ErrorCode.PGERR_PASSWORD_ERROR, wrong.m_sErrorCode);
+                Assert.Equal(ErrorCode.PGERR_PASSWORD_ERROR, wrong.m_errorCode);
                 Assert.Equal("login demo ERR PasswordError", server.StandardOutput.ReadLine());
             }
             finally
@@ -82,7 +82,7 @@ namespace Phoebe.Tests
 
             // 服务器不在: 网络错误
             LoginErrorArgs unreachable = Assert.IsType<LoginErrorArgs>(Login("demo", "demo123"));
-            Assert.Equal(ErrorCode.PGERR_NETWORK_FAILED, unreachable.m_sErrorCode);
+            Assert.Equal(ErrorCode.PGERR_NETWORK_FAILED, unreachable.m_errorCode);
         }
 
         [Fact]
