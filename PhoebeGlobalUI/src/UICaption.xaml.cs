@@ -21,7 +21,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         /// </summary>
         public void OnWindowStateChanged(object sender, EventArgs e)
         {
-            Window win = Application.Current.MainWindow as Window;
+            Window win = Application.Current.MainWindow;
 
             if (win.WindowState == WindowState.Maximized)
             {
