@@ -512,8 +512,8 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
 
         private bool IsSamePassword()
         {
-            string sFirstPassword = UploadNewAlbumControl.FirstPasswordTextBox.Password.ToString();
-            string sSecondPassword = UploadNewAlbumControl.SecondPasswordTextBox.Password.ToString();
+            string sFirstPassword = UploadNewAlbumControl.FirstPasswordTextBox.Password;
+            string sSecondPassword = UploadNewAlbumControl.SecondPasswordTextBox.Password;
             if (sFirstPassword != sSecondPassword)
             {
                 UploadNewAlbumControl.SecondPasswordTextBox.Focus();
@@ -601,7 +601,7 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
             m_sNewNetAlbumName = UploadNewAlbumControl.NewAlbumNameTextBox.Text.Trim();
             // The name is trimmed and then passed through ReplaceMidWhiteSpace. CheckNewAlbumData
             // validates this form, not the raw text.
-            this.m_sNewNetAlbumName=m_sNewNetAlbumName=PhoebeGlobalUtil.ReplaceMidWhiteSpace(m_sNewNetAlbumName);
+            m_sNewNetAlbumName = PhoebeGlobalUtil.ReplaceMidWhiteSpace(m_sNewNetAlbumName);
             //获取相册描述
             m_sNewNetAlbumDesc = UploadNewAlbumControl.NewAlbumDescTextBox.Text.Trim();
             // Passwords are captured only for password access; otherwise the fields keep earlier
