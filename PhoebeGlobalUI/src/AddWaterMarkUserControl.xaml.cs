@@ -427,17 +427,17 @@ namespace Com.Zenvalor.Phoebe.PhoebeGlobalUI
         /// <summary>
         /// editTxtBox is used without a null check; CheckWaterMarkData verifies it before calling.
         /// </summary>
-        private bool JudegWaterMarkTextLength(string str)
+        private bool JudegWaterMarkTextLength(string sWaterMarkText)
         {
-            str = str.Trim();
-            int nCC_Length = PhoebeGlobalUtil.GetChineseCharactersToCharLength(str);
+            sWaterMarkText = sWaterMarkText.Trim();
+            int nCC_Length = PhoebeGlobalUtil.GetChineseCharactersToCharLength(sWaterMarkText);
             if (nCC_Length > m_iMaxTextWaterMarkLength)
             {
                 ErrorTip.ShowTip(PhoebeGlobalUtil.GetStringByID("SID_AddWaterMarkControl_AddWaterMarkTextLength"), editTxtBox);
                 editTxtBox.Focus();
                 return false;
             }
-            else if (str.Length <= 0)
+            else if (sWaterMarkText.Length <= 0)
             {
                 if (editTxtBox.Text.Length > 0)
                 {
