@@ -70,7 +70,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         this.m_PhotoEditToolBarAreaControl.m_SaveAsButtonDelegate = new GlobalDelegateWithNoArgs(this.SaveAs);
         this.m_PhotoEditToolBarAreaControl.m_SaveButtonDelegate = new GlobalDelegateWithNoArgs(this.Save);
       }
-      this.KeyDown += new KeyEventHandler(this.PhotoEditControl_KeyUp);
+      this.KeyDown += new KeyEventHandler(this.PhotoEditControl_KeyDown);
       this.m_bHaveSaved = true;
     }
 
@@ -121,24 +121,22 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       if (this.m_PhotoEditShowAreaControl == null)
         return;
       Photo photo = new Photo(this.Filename, AlbumType.PHOEBE);
-      TextBlock textBlock1 = this.m_PhotoEditShowAreaControl.FindName("ImageNameTextBlock") as TextBlock;
-      if (textBlock1 != null)
-        textBlock1.Text = photo.FileName;
-      TextBlock textBlock2 = this.m_PhotoEditShowAreaControl.FindName("ImageWHTextBlock") as TextBlock;
+      TextBlock nameTextBlock = this.m_PhotoEditShowAreaControl.FindName("ImageNameTextBlock") as TextBlock;
+      if (nameTextBlock != null)
+        nameTextBlock.Text = photo.FileName;
+      TextBlock widthHeightTextBlock = this.m_PhotoEditShowAreaControl.FindName("ImageWHTextBlock") as TextBlock;
       Bitmap showBitMap = this.m_PhotoEditShowAreaControl.GetShowBitMap();
-      if (textBlock2 != null && showBitMap != null)
+      if (widthHeightTextBlock != null && showBitMap != null)
       {
-        int width1 = showBitMap.Width;
-        string str = width1.ToString() + "×" + (object) showBitMap.Height;
-        textBlock2.Text = str;
+        widthHeightTextBlock.Text = showBitMap.Width.ToString() + "×" + showBitMap.Height;
       }
-      TextBlock textBlock3 = this.m_PhotoEditShowAreaControl.FindName("ImageSizeTextBlock") as TextBlock;
-      if (textBlock3 != null)
-        textBlock3.Text = PhoebeGlobalUtil.FormatFileSize(photo.FileSize);
-      TextBlock textBlock4 = this.m_PhotoEditShowAreaControl.FindName("ImageDateTextBlock") as TextBlock;
-      if (textBlock4 == null)
+      TextBlock sizeTextBlock = this.m_PhotoEditShowAreaControl.FindName("ImageSizeTextBlock") as TextBlock;
+      if (sizeTextBlock != null)
+        sizeTextBlock.Text = PhoebeGlobalUtil.FormatFileSize(photo.FileSize);
+      TextBlock dateTextBlock = this.m_PhotoEditShowAreaControl.FindName("ImageDateTextBlock") as TextBlock;
+      if (dateTextBlock == null)
         return;
-      textBlock4.Text = photo.FileDate.ToLongDateString().ToString();
+      dateTextBlock.Text = photo.FileDate.ToLongDateString();
     }
 
     private void BackButton_Click(object sender, RoutedEventArgs e)
@@ -155,46 +153,45 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
     private bool CanReturnToPhoebe()
     {
-      bool flag = true;
+      bool bCanReturn = true;
       if (!this.m_bHaveSaved)
       {
         EditAbortWindow editAbortWindow = new EditAbortWindow(this.Filename);
         editAbortWindow.Owner = Application.Current.MainWindow;
-        PhoebeGlobalUtil.AdjustWindowStartUpLocation((Window) editAbortWindow);
+        PhoebeGlobalUtil.AdjustWindowStartUpLocation(editAbortWindow);
         editAbortWindow.ShowWindowAnimation();
         try
         {
-          bool? nullable = editAbortWindow.ShowDialog();
-          if (!nullable.GetValueOrDefault() && nullable.HasValue)
-            flag = false;
+          bool? dialogResult = editAbortWindow.ShowDialog();
+          if (!dialogResult.GetValueOrDefault() && dialogResult.HasValue)
+            bCanReturn = false;
         }
         catch (Exception ex)
         {
-          flag = false;
+          bCanReturn = false;
         }
-        if (flag && editAbortWindow.NeedSaveFile)
+        if (bCanReturn && editAbortWindow.NeedSaveFile)
           this.Save();
-        if (flag)
+        if (bCanReturn)
         {
-          Bitmap bitMap = this.m_PhotoEditShowAreaControl.GetShowBitMap();
-          bitMap.Dispose();
+          this.m_PhotoEditShowAreaControl.GetShowBitMap().Dispose();
         }
       }
-      if (flag)
+      if (bCanReturn)
       {
-        string str = PhoebeGlobalUtil.GetAppDataPath() + "\\EditTempImageDir";
-        if (Directory.Exists(str))
+        string strTempDir = PhoebeGlobalUtil.GetAppDataPath() + "\\EditTempImageDir";
+        if (Directory.Exists(strTempDir))
         {
           try
           {
-            Directory.Delete(str, true);
+            Directory.Delete(strTempDir, true);
           }
           catch (Exception ex)
           {
           }
         }
       }
-      return flag;
+      return bCanReturn;
     }
 
     private void OnLoaded(object sender, RoutedEventArgs e)
@@ -208,9 +205,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         this.m_PhotoLeftEditsControl.OnRemoveControl(e);
       if (this.m_PhotoEditToolBarAreaControl != null)
         this.m_PhotoEditToolBarAreaControl.OnRemoveControl(e);
-      this.m_PhotoLeftEditsControl = (PhotoLeftEditsControl) null;
-      this.m_PhotoEditShowAreaControl = (PhotoEditShowAreaControl) null;
-      this.m_PhotoEditToolBarAreaControl = (PhotoEditToolBarAreaControl) null;
+      this.m_PhotoLeftEditsControl = null;
+      this.m_PhotoEditShowAreaControl = null;
+      this.m_PhotoEditToolBarAreaControl = null;
     }
 
     private void ReturnPhoebe()
@@ -231,12 +228,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       {
         SaveTipWindow saveTipWindow = new SaveTipWindow();
         saveTipWindow.Owner = Application.Current.MainWindow;
-        PhoebeGlobalUtil.AdjustWindowStartUpLocation((Window) saveTipWindow);
+        PhoebeGlobalUtil.AdjustWindowStartUpLocation(saveTipWindow);
         saveTipWindow.ShowWindowAnimation();
         try
         {
-          bool? nullable = saveTipWindow.ShowDialog();
-          if (!nullable.GetValueOrDefault() && nullable.HasValue)
+          bool? dialogResult = saveTipWindow.ShowDialog();
+          if (!dialogResult.GetValueOrDefault() && dialogResult.HasValue)
             return;
         }
         catch (Exception ex)
@@ -259,30 +256,30 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     {
       Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
       saveFileDialog.CheckPathExists = true;
-      string str1;
+      string strExtension;
       if (this.m_PhotoEditShowAreaControl.GetShowBitMap().PixelFormat == PixelFormat.Format32bppArgb)
       {
         saveFileDialog.Filter = "PNG Files(*.png)|*.png";
-        str1 = ".png";
+        strExtension = ".png";
       }
       else
       {
         saveFileDialog.Filter = "JPG Files(*.jpg)|*.jpg;";
-        str1 = ".jpg";
+        strExtension = ".jpg";
       }
-      string str2 = this.m_sFilename.Substring(0, this.m_sFilename.LastIndexOf("."));
-      int num = 1;
-      string str3 = str2 + "ephoto" + (object) num + str1;
-      while (File.Exists(str3))
+      string strPathWithoutExtension = this.m_sFilename.Substring(0, this.m_sFilename.LastIndexOf("."));
+      int nIndex = 1;
+      string strNewFileName = strPathWithoutExtension + "ephoto" + nIndex + strExtension;
+      while (File.Exists(strNewFileName))
       {
-        ++num;
-        str3 = str2 + "ephoto" + (object) num + str1;
+        ++nIndex;
+        strNewFileName = strPathWithoutExtension + "ephoto" + nIndex + strExtension;
       }
-      saveFileDialog.FileName = str3;
+      saveFileDialog.FileName = strNewFileName;
       try
       {
-        bool? nullable = saveFileDialog.ShowDialog((Window) Application.Current.MainWindow);
-        if (!nullable.GetValueOrDefault() || !nullable.HasValue)
+        bool? dialogResult = saveFileDialog.ShowDialog(Application.Current.MainWindow);
+        if (!dialogResult.GetValueOrDefault() || !dialogResult.HasValue)
           return;
         string fileName = saveFileDialog.FileName;
         if (!this.m_PhotoEditShowAreaControl.SaveBitmap(this.m_PhotoEditShowAreaControl.GetShowBitMap(), fileName))
@@ -420,8 +417,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     private void OnRotateEffectHandler(object sender, RoutedEventArgs e)
     {
       RotateEffectEventArgs effectEventArgs = e as RotateEffectEventArgs;
-      bool flag = this.m_PhotoEditShowAreaControl.OnRotateEffectHandler(effectEventArgs.rotateEnum);
-      if (!flag)
+      if (!this.m_PhotoEditShowAreaControl.OnRotateEffectHandler(effectEventArgs.rotateEnum))
         return;
       if (effectEventArgs.rotateEnum == RotateEnum.AntiClockWiseRotate || effectEventArgs.rotateEnum == RotateEnum.ClockWiseRotate)
       {
@@ -478,15 +474,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         return;
       if (effectEventArgs.sizeAdjustData.sizeAdjustEnum == SizeAdjustEnum.Apply)
       {
-        bool flag = this.m_PhotoEditShowAreaControl.OnSizeEffectHandler(effectEventArgs.sizeAdjustData);
-        if (flag)
+        if (this.m_PhotoEditShowAreaControl.OnSizeEffectHandler(effectEventArgs.sizeAdjustData))
           this.m_PhotoLeftEditsControl.UpdateOrginPhotoSizeToOp(effectEventArgs.sizeAdjustData.adjustSize);
         this.m_bHaveSaved = false;
       }
       this.m_PhotoLeftEditsControl.HidePanel(PhotoEditOptTypes.SIZE);
     }
 
-    private void PhotoEditControl_KeyUp(object sender, KeyEventArgs e)
+    private void PhotoEditControl_KeyDown(object sender, KeyEventArgs e)
     {
       if ((Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Shift)) == (ModifierKeys.Control | ModifierKeys.Shift))
       {
