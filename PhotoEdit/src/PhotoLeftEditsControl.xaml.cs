@@ -128,7 +128,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             section = this.m_ImageClipStackPanel.Parent as NEItemSection;
             if (null != section)
             {
-                section.ExpandedChanged += new RoutedEventHandler(this.ImageClipStackPanel_Expanded);
+                section.ExpandedChanged += new RoutedEventHandler(this.ImageClipSection_ExpandedChanged);
             }
             section = this.m_AdvancedAdjustStackPanel.Parent as NEItemSection;
             if (null != section)
@@ -232,7 +232,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void ImageClipStackPanel_Expanded(object sender, RoutedEventArgs e)
+        private void ImageClipSection_ExpandedChanged(object sender, RoutedEventArgs e)
         {
             // Only the expanded state is passed on; the editor decides whether to show or drop the
             // crop frame.
