@@ -94,32 +94,32 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // Mouse-up, not ValueChanged, so one event is raised per release instead of one
                 // per drag step; keyboard changes raise none.
-                m_BrightnessSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_BrightnessSlider_ValueChanged);
-                m_ContrastSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_ContrastSlider_ValueChanged);
-                m_SaturationSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_SaturationSlider_ValueChanged);
-                m_SharpenSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_SharpenSlider_ValueChanged);
+                m_BrightnessSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_BrightnessSlider_PreviewMouseLeftButtonUp);
+                m_ContrastSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_ContrastSlider_PreviewMouseLeftButtonUp);
+                m_SaturationSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_SaturationSlider_PreviewMouseLeftButtonUp);
+                m_SharpenSlider.PreviewMouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(m_SharpenSlider_PreviewMouseLeftButtonUp);
             }
         }
 
-        void m_BrightnessSlider_ValueChanged(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void m_BrightnessSlider_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             IsAdvanceAdjustChanged = true;
             RaiseAdvancedAdjustEvent(AdvanceAdjustEnum.AdvancedAdjust);
         }
 
-        void m_SharpenSlider_ValueChanged(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void m_SharpenSlider_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             IsAdvanceAdjustChanged = true;
             RaiseAdvancedAdjustEvent(AdvanceAdjustEnum.AdvancedAdjust);
         }
 
-        void m_SaturationSlider_ValueChanged(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void m_SaturationSlider_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             IsAdvanceAdjustChanged = true;
             RaiseAdvancedAdjustEvent(AdvanceAdjustEnum.AdvancedAdjust);
         }
 
-        void m_ContrastSlider_ValueChanged(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        void m_ContrastSlider_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             IsAdvanceAdjustChanged = true;
             RaiseAdvancedAdjustEvent(AdvanceAdjustEnum.AdvancedAdjust);
