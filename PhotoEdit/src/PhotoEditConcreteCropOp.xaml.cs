@@ -175,9 +175,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             m_HeightBox = this.FindName("HeightTextBox") as TextBox;
             if (null != m_WidthBox && null != m_HeightBox)
             {
-                m_WidthBox.PreviewTextInput += new TextCompositionEventHandler(this.TextBlock_PreviewTextInput);
+                m_WidthBox.PreviewTextInput += new TextCompositionEventHandler(this.TextBox_PreviewTextInput);
                 m_WidthBox.TextChanged += new TextChangedEventHandler(m_WidthBox_TextChanged);
-                m_HeightBox.PreviewTextInput += new TextCompositionEventHandler(this.TextBlock_PreviewTextInput);
+                m_HeightBox.PreviewTextInput += new TextCompositionEventHandler(this.TextBox_PreviewTextInput);
                 m_HeightBox.TextChanged += new TextChangedEventHandler(m_HeightBox_TextChanged);
             }
         }
@@ -215,12 +215,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void TextBlock_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            int it;
+            int typedNumber;
             // Checks only the typed text, so pasted content still reaches TextChanged and is
             // parsed there.
-            if (int.TryParse(e.Text, out it))
+            if (int.TryParse(e.Text, out typedNumber))
             {
                 e.Handled = false;
             }
@@ -264,7 +264,6 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="e"></param>
         private void m_CropComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            object item = (sender as ComboBox).SelectedItem;
             // The combo index maps to CropMode with one extra item after the 16:9 entry, so
             // indices past it shift down by one; changing the list order breaks this mapping.
             m_CropMode = (CropMode)((sender as ComboBox).SelectedIndex);
@@ -432,7 +431,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 case CropMode.OrignalScale:
                     // Integer arithmetic truncates; for example height 500 on 1920x1080 gives
                     // width 888.
-                    width = (int)(m_ImageWidth * height / m_ImageHeight);
+                    width = m_ImageWidth * height / m_ImageHeight;
                     break;
                 case CropMode.OneToOne:
                     width = height;
