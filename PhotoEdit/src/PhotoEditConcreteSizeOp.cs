@@ -429,7 +429,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// Sets the original and working size without touching the UI; UpdateDataToUI or
         /// UpdatePersent must run before the boxes show it.
         /// </summary>
-        public void InitDataToUI(Size orginSize)
+        public void InitSizeData(Size orginSize)
         {
             this.OrginPhotoSize = orginSize;
             m_ModifyPhotoSize = orginSize;
@@ -542,9 +542,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <summary>
         /// The percent is not clamped here, so the caller supplies a value in the slider's range.
         /// </summary>
-        public void UpdatePersent(int dCurrentPersent)
+        public void UpdatePersent(int iCurrentPersent)
         {
-            this.m_CurrentPersent = dCurrentPersent;
+            this.m_CurrentPersent = iCurrentPersent;
             this.m_ModifyPhotoSize.Width = OrginPhotoSize.Width * m_CurrentPersent / 100;
             this.m_ModifyPhotoSize.Height = OrginPhotoSize.Height * m_CurrentPersent / 100;
             UpdateDataToUI();

@@ -551,12 +551,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="orginSize"></param>
         public void InitOrginPhotoSizeToOp(Size orginSize)
         {
-            // Used when a photo is first shown; InitDataToUI rebuilds the size control's fields,
+            // Used when a photo is first shown; InitSizeData rebuilds the size control's fields,
             // unlike UpdateSizeToSizeOp.
             if (m_SizeAdjustStackPanel.Children.Count == 1)
             {
                 PhotoEditConcreteSizeOp sizeOp = (PhotoEditConcreteSizeOp)(m_SizeAdjustStackPanel.Children[0]);
-                sizeOp.InitDataToUI(orginSize);
+                sizeOp.InitSizeData(orginSize);
             }
             if (m_ImageClipStackPanel.Children.Count == 1)
             {
