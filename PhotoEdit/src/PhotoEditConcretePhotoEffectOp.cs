@@ -228,14 +228,14 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <summary>
         /// 计算显示缩略图的大小
         /// </summary>
-        /// <param name="Width">原始图像宽度</param>
-        /// <param name="Height">原始图像高度</param>
+        /// <param name="imageWidth">原始图像宽度</param>
+        /// <param name="imageHeight">原始图像高度</param>
         /// <param name="thumbnailWidth">缩略图宽度</param>
         /// <param name="thumbnailHeight">缩略图高度</param>
-        void CalculateThumbnailSize(int Width, int Height, out int thumbnailWidth, out int thumbnailHeight)
+        void CalculateThumbnailSize(int imageWidth, int imageHeight, out int thumbnailWidth, out int thumbnailHeight)
         {
             // Height of zero gives an infinite or undefined ratio and a meaningless size.
-            double widthHeightRatio = (double)Width / (double)Height;
+            double widthHeightRatio = (double)imageWidth / (double)imageHeight;
             // Close to the 74/56 container ratio: images at least this wide fill the width, others
             // fill the height.
             double thresold = 1.32;
