@@ -288,7 +288,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       }
       catch (Exception ex)
       {
-        PhoebeGlobalTrace.WriteMsgLog("DoSave As: " + ex.Message.ToString(), true);
+        PhoebeGlobalTrace.WriteMsgLog("DoSave As: " + ex.Message, true);
       }
     }
 
