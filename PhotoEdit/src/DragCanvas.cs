@@ -39,7 +39,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         this.m_relativetoCanvasRect.Height = this.m_photoRuly.Width;
       }
       this.m_isDragInProgress = false;
-      this.m_origCursorLocation = e.GetPosition((IInputElement) this);
+      this.m_origCursorLocation = e.GetPosition(this);
       this.ElementBeingDragged = this.FindCanvasChild(e.Source as DependencyObject);
       if (this.ElementBeingDragged == null)
         return;
@@ -59,50 +59,50 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       base.OnPreviewMouseMove(e);
       if (this.ElementBeingDragged == null || !this.m_isDragInProgress)
         return;
-      Point position = e.GetPosition((IInputElement) this);
+      Point position = e.GetPosition(this);
       // When the element is anchored by Right (or Bottom), moving the cursor right must shrink
       // that offset, hence the subtraction.
-      double num1 = !this.modifyLeftOffset ? this.m_origHorizOffset - (position.X - this.m_origCursorLocation.X) : this.m_origHorizOffset + (position.X - this.m_origCursorLocation.X);
-      double num2 = !this.modifyTopOffset ? this.m_origVertOffset - (position.Y - this.m_origCursorLocation.Y) : this.m_origVertOffset + (position.Y - this.m_origCursorLocation.Y);
+      double newHorizOffset = !this.modifyLeftOffset ? this.m_origHorizOffset - (position.X - this.m_origCursorLocation.X) : this.m_origHorizOffset + (position.X - this.m_origCursorLocation.X);
+      double newVertOffset = !this.modifyTopOffset ? this.m_origVertOffset - (position.Y - this.m_origCursorLocation.Y) : this.m_origVertOffset + (position.Y - this.m_origCursorLocation.Y);
       if (!this.AllowDragOutOfView)
       {
-        Rect rect = this.CalculateDragElementRect(num1, num2);
+        Rect rect = this.CalculateDragElementRect(newHorizOffset, newVertOffset);
         // Clamp so the dragged image always covers the centred print frame
         // (m_relativetoCanvasRect). Example: canvas 800 wide, frame 400: the image's left edge may
         // not pass 200 and its right edge may not fall short of 600.
-        bool flag1 = this.Width - rect.Width - rect.X > this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
-        bool flag2 = rect.X > this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
-        if (flag1)
-          num1 = this.Width / 2.0 + this.m_relativetoCanvasRect.Width / 2.0 - rect.Width;
-        else if (flag2)
-          num1 = this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
+        bool rightEdgeInsideFrame = this.Width - rect.Width - rect.X > this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
+        bool leftEdgeInsideFrame = rect.X > this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
+        if (rightEdgeInsideFrame)
+          newHorizOffset = this.Width / 2.0 + this.m_relativetoCanvasRect.Width / 2.0 - rect.Width;
+        else if (leftEdgeInsideFrame)
+          newHorizOffset = this.Width / 2.0 - this.m_relativetoCanvasRect.Width / 2.0;
         // The clamped value is a left position; an element anchored by Right gets it as its offset.
-        if ((flag1 || flag2) && !this.modifyLeftOffset)
-          num1 = this.ActualWidth - num1 - rect.Width;
-        bool flag3 = rect.Y > this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
-        bool flag4 = rect.Y + rect.Height < this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0;
-        if (flag3)
-          num2 = this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
-        else if (flag4)
-          num2 = this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0 - rect.Height;
-        if ((flag3 || flag4) && !this.modifyTopOffset)
-          num2 = this.ActualHeight - num2 - rect.Height;
+        if ((rightEdgeInsideFrame || leftEdgeInsideFrame) && !this.modifyLeftOffset)
+          newHorizOffset = this.ActualWidth - newHorizOffset - rect.Width;
+        bool topEdgeInsideFrame = rect.Y > this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
+        bool bottomEdgeInsideFrame = rect.Y + rect.Height < this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0;
+        if (topEdgeInsideFrame)
+          newVertOffset = this.Height / 2.0 - this.m_relativetoCanvasRect.Height / 2.0;
+        else if (bottomEdgeInsideFrame)
+          newVertOffset = this.Height / 2.0 + this.m_relativetoCanvasRect.Height / 2.0 - rect.Height;
+        if ((topEdgeInsideFrame || bottomEdgeInsideFrame) && !this.modifyTopOffset)
+          newVertOffset = this.ActualHeight - newVertOffset - rect.Height;
       }
       if (this.modifyLeftOffset)
-        Canvas.SetLeft(this.ElementBeingDragged, num1);
+        Canvas.SetLeft(this.ElementBeingDragged, newHorizOffset);
       else
-        Canvas.SetRight(this.ElementBeingDragged, num1);
+        Canvas.SetRight(this.ElementBeingDragged, newHorizOffset);
       if (this.modifyTopOffset)
-        Canvas.SetTop(this.ElementBeingDragged, num2);
+        Canvas.SetTop(this.ElementBeingDragged, newVertOffset);
       else
-        Canvas.SetBottom(this.ElementBeingDragged, num2);
+        Canvas.SetBottom(this.ElementBeingDragged, newVertOffset);
     }
 
     protected override void OnPreviewMouseUp(MouseButtonEventArgs e)
     {
       base.OnPreviewMouseUp(e);
       // Clearing the element ends the drag, since OnPreviewMouseMove does nothing without it.
-      this.ElementBeingDragged = (UIElement) null;
+      this.ElementBeingDragged = null;
     }
 
     protected override Size ArrangeOverride(Size size)
