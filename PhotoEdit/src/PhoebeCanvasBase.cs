@@ -167,12 +167,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
         }
 
-        protected virtual bool BeforeCropPhoto(Rect dRotateAngle)
+        protected virtual bool BeforeCropPhoto(Rect clipRect)
         {
             return true;
         }
 
-        protected virtual void DoCropPhoto(Rect dRotateAngle)
+        protected virtual void DoCropPhoto(Rect clipRect)
         {
         }
 
