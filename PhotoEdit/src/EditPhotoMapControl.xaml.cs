@@ -192,10 +192,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// <param name="cursorLocation">鼠标坐标</param>
         protected bool IsInImage(Point cursorLocation)
         {
-            double rectangleLeft = System.Windows.Controls.Canvas.GetLeft(PART_ImageMap);
-            double rectangleTop = System.Windows.Controls.Canvas.GetTop(PART_ImageMap);
-            if (cursorLocation.X > rectangleLeft && cursorLocation.X < rectangleLeft + PART_ImageMap.Width
-                && cursorLocation.Y > rectangleTop && cursorLocation.Y < rectangleTop + PART_ImageMap.Height)
+            double imageLeft = System.Windows.Controls.Canvas.GetLeft(PART_ImageMap);
+            double imageTop = System.Windows.Controls.Canvas.GetTop(PART_ImageMap);
+            if (cursorLocation.X > imageLeft && cursorLocation.X < imageLeft + PART_ImageMap.Width
+                && cursorLocation.Y > imageTop && cursorLocation.Y < imageTop + PART_ImageMap.Height)
             {
                 return true;
             }
