@@ -119,11 +119,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 // Only the horizontal ratio is used for both axes, so the control's Width/Height
                 // are expected to match the image's aspect ratio; otherwise the vertical mapping
                 // drifts.
-                double num2 = this.Width / this.m_ImageResolution.Width;
-                Size size = new Size(value.Width * num2 / 2.0, value.Height * num2 / 2.0);
-                double num = this.Width / 2.0;
-                double num3 = this.Height / 2.0;
-                this.SetClipRect(new Rect(num - size.Width, num3 - size.Height, size.Width * 2.0, size.Height * 2.0), false);
+                double scale = this.Width / this.m_ImageResolution.Width;
+                Size size = new Size(value.Width * scale / 2.0, value.Height * scale / 2.0);
+                double centerX = this.Width / 2.0;
+                double centerY = this.Height / 2.0;
+                this.SetClipRect(new Rect(centerX - size.Width, centerY - size.Height, size.Width * 2.0, size.Height * 2.0), false);
                 this.m_LastClipSize = value;
             }
         }
@@ -141,11 +141,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     return Rect.Empty;
                 }
-                double num = this.Width / this.m_ImageResolution.Width;
-                double x = this.m_ClipRect.Left / num;
-                double y = this.m_ClipRect.Top / num;
-                double num4 = x + (this.m_ClipRect.Width / num);
-                double num5 = y + (this.m_ClipRect.Height / num);
+                double scale = this.Width / this.m_ImageResolution.Width;
+                double x = this.m_ClipRect.Left / scale;
+                double y = this.m_ClipRect.Top / scale;
+                double right = x + (this.m_ClipRect.Width / scale);
+                double bottom = y + (this.m_ClipRect.Height / scale);
                 if (x < 0.0)
                 {
                     x = 0.0;
@@ -154,16 +154,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     y = 0.0;
                 }
-                if (num4 > this.m_ImageResolution.Width)
+                if (right > this.m_ImageResolution.Width)
                 {
-                    num4 = this.m_ImageResolution.Width;
+                    right = this.m_ImageResolution.Width;
                 }
-                if (num5 > this.m_ImageResolution.Height)
+                if (bottom > this.m_ImageResolution.Height)
                 {
-                    num5 = this.m_ImageResolution.Height;
+                    bottom = this.m_ImageResolution.Height;
                 }
                 // Built from two corners, so a clamped result never has negative size.
-                return new Rect(new Point(x, y), new Point(num4, num5));
+                return new Rect(new Point(x, y), new Point(right, bottom));
             }
         }
 
