@@ -240,7 +240,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameLT.Width))) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
         }
 
@@ -250,7 +250,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRT.Width)) && (position.X <= rect.Right)) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
         }
 
@@ -260,7 +260,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameLT.Width))) && (position.Y >= (rect.Bottom - this.m_ClipFrameLB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -270,7 +270,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRB.Width)) && (position.X <= rect.Right)) && (position.Y >= (rect.Bottom - this.m_ClipFrameRB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -280,7 +280,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             // Strict inequalities leave the corner zones to the corner tests, so a point is never
             // claimed by both an edge and a corner.
             return ((((position.X > (rect.Left + this.m_ClipFrameLT.Width)) && (position.X < (rect.Right - this.m_ClipFrameRT.Width))) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
@@ -292,7 +292,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameRT.Width))) && (position.Y > (rect.Top + this.m_ClipFrameLT.Height))) && (position.Y < (rect.Bottom - this.m_ClipFrameLT.Height)));
         }
 
@@ -302,7 +302,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRT.Width)) && (position.X <= rect.Right)) && (position.Y > (rect.Top + this.m_ClipFrameRT.Height))) && (position.Y < (rect.Bottom - this.m_ClipFrameRB.Height)));
         }
 
@@ -312,7 +312,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X > (rect.Left + this.m_ClipFrameLB.Width)) && (position.X < (rect.Right - this.m_ClipFrameRB.Width))) && (position.Y >= (rect.Bottom - this.m_ClipFrameLB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -323,8 +323,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private bool IsEnterInside(Point position)
         {
-            double num = this.m_ClipFrameLT.Width - this.m_Margin;
-            return ((((position.X > (this.m_ClipRect.Left + num)) && (position.X < (this.m_ClipRect.Right - num))) && (position.Y > (this.m_ClipRect.Top + num))) && (position.Y < (this.m_ClipRect.Bottom - num)));
+            double inset = this.m_ClipFrameLT.Width - this.m_Margin;
+            return ((((position.X > (this.m_ClipRect.Left + inset)) && (position.X < (this.m_ClipRect.Right - inset))) && (position.Y > (this.m_ClipRect.Top + inset))) && (position.Y < (this.m_ClipRect.Bottom - inset)));
         }
 
         /// <summary>
@@ -335,9 +335,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             if (rect != this.m_ClipRect)
             {
-                bool flag = rect.Size != this.m_ClipRect.Size;
+                bool sizeChanged = rect.Size != this.m_ClipRect.Size;
                 this.m_ClipRect = rect;
-                if (flag && isRaiseEvent)
+                if (sizeChanged && isRaiseEvent)
                 {
                     this.RaiseClipSizeChangedEvent();
                 }
@@ -381,7 +381,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 }
                 this.m_ClipRect = new Rect(new Point(left, top), new Point(right, bottom));
             }
-            Rect rectangle = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rectangle = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             SolidColorBrush brush = new SolidColorBrush(new Color() { A = (byte)0x7f, R = (byte)0, G = (byte)0, B = (byte)0 });
             // The mask edges are snapped to whole device units, rounding the top-left corner and
             // truncating the bottom-right, so the four shading strips meet without seams or
