@@ -382,59 +382,59 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 this.m_ClipRect = new Rect(new Point(left, top), new Point(right, bottom));
             }
             Rect rectangle = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
-            SolidColorBrush brush = new SolidColorBrush(new Color() { A = (byte)0x7f, R = (byte)0, G = (byte)0, B = (byte)0 });
+            SolidColorBrush brush = new SolidColorBrush(new Color() { A = 0x7f, R = 0, G = 0, B = 0 });
             // The mask edges are snapped to whole device units, rounding the top-left corner and
             // truncating the bottom-right, so the four shading strips meet without seams or
             // overlap.
-            Rect rect3 = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((double)(int)this.m_ClipRect.Right, (double)(int)this.m_ClipRect.Bottom));
+            Rect snappedClipRect = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((double)(int)this.m_ClipRect.Right, (double)(int)this.m_ClipRect.Bottom));
             // Four strips darken everything outside the frame: full-width bands above and below,
             // and side pieces only as tall as the frame.
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, 0.0, this.Width, rect3.Top));
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, rect3.Bottom, this.Width, this.Height - rect3.Bottom));
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, rect3.Top, rect3.Left, rect3.Height));
-            drawingContext.DrawRectangle(brush, null, new Rect(rect3.Right, rect3.Top, this.Width - rect3.Right, rect3.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Top, this.m_ClipRect.Width, (double)this.m_ClipFrameLineH.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Bottom - this.m_ClipFrameLineH.Height, this.m_ClipRect.Width, (double)this.m_ClipFrameLineH.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Left, this.m_ClipRect.Top, (double)this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Right - this.m_ClipFrameLineV.Width, this.m_ClipRect.Top, (double)this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, 0.0, this.Width, snappedClipRect.Top));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, snappedClipRect.Bottom, this.Width, this.Height - snappedClipRect.Bottom));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, snappedClipRect.Top, snappedClipRect.Left, snappedClipRect.Height));
+            drawingContext.DrawRectangle(brush, null, new Rect(snappedClipRect.Right, snappedClipRect.Top, this.Width - snappedClipRect.Right, snappedClipRect.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Top, this.m_ClipRect.Width, this.m_ClipFrameLineH.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Bottom - this.m_ClipFrameLineH.Height, this.m_ClipRect.Width, this.m_ClipFrameLineH.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Left, this.m_ClipRect.Top, this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Right - this.m_ClipFrameLineV.Width, this.m_ClipRect.Top, this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
             if (((this.m_CropMode != CropMode.Desktop) && (this.m_CropMode != CropMode.ZENVALORBLOG)) && (this.m_CropMode != CropMode.POPO))
             {
-                drawingContext.DrawImage(this.m_ClipFrameLT, new Rect(rectangle.Left, rectangle.Top, (double)this.m_ClipFrameLT.Width, (double)this.m_ClipFrameLT.Height));
-                drawingContext.DrawImage(this.m_ClipFrameRT, new Rect(rectangle.Right - this.m_ClipFrameRT.Width, rectangle.Top, (double)this.m_ClipFrameRT.Width, (double)this.m_ClipFrameRT.Height));
-                drawingContext.DrawImage(this.m_ClipFrameLB, new Rect(rectangle.Left, rectangle.Bottom - this.m_ClipFrameLB.Height, (double)this.m_ClipFrameLB.Width, (double)this.m_ClipFrameLB.Height));
-                drawingContext.DrawImage(this.m_ClipFrameRB, new Rect(rectangle.Right - this.m_ClipFrameRB.Width, rectangle.Bottom - this.m_ClipFrameRB.Height, (double)this.m_ClipFrameRB.Width, (double)this.m_ClipFrameRB.Height));
+                drawingContext.DrawImage(this.m_ClipFrameLT, new Rect(rectangle.Left, rectangle.Top, this.m_ClipFrameLT.Width, this.m_ClipFrameLT.Height));
+                drawingContext.DrawImage(this.m_ClipFrameRT, new Rect(rectangle.Right - this.m_ClipFrameRT.Width, rectangle.Top, this.m_ClipFrameRT.Width, this.m_ClipFrameRT.Height));
+                drawingContext.DrawImage(this.m_ClipFrameLB, new Rect(rectangle.Left, rectangle.Bottom - this.m_ClipFrameLB.Height, this.m_ClipFrameLB.Width, this.m_ClipFrameLB.Height));
+                drawingContext.DrawImage(this.m_ClipFrameRB, new Rect(rectangle.Right - this.m_ClipFrameRB.Width, rectangle.Bottom - this.m_ClipFrameRB.Height, this.m_ClipFrameRB.Width, this.m_ClipFrameRB.Height));
                 // Mid-edge handles are drawn only when the edge is longer than 21 units, so they
                 // never crowd the corner images. The vertical offset uses the horizontal handle
                 // image's height.
                 if (rectangle.Width > 21.0)
                 {
-                    double num5 = (rectangle.Width / 2.0) - (((double)this.m_ClipFrameH.Width) / 2.0);
-                    num5 = Math.Round(num5, 0);
-                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + num5, rectangle.Top, (double)this.m_ClipFrameH.Width, (double)this.m_ClipFrameH.Height));
-                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + num5, rectangle.Bottom - this.m_ClipFrameH.Height, (double)this.m_ClipFrameH.Width, (double)this.m_ClipFrameH.Height));
+                    double handleOffsetX = (rectangle.Width / 2.0) - (this.m_ClipFrameH.Width / 2.0);
+                    handleOffsetX = Math.Round(handleOffsetX, 0);
+                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + handleOffsetX, rectangle.Top, this.m_ClipFrameH.Width, this.m_ClipFrameH.Height));
+                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + handleOffsetX, rectangle.Bottom - this.m_ClipFrameH.Height, this.m_ClipFrameH.Width, this.m_ClipFrameH.Height));
                 }
                 if (rectangle.Height > 21.0)
                 {
-                    double num4 = (rectangle.Height / 2.0) - (((double)this.m_ClipFrameH.Height) / 2.0);
-                    num4 = Math.Round(num4, 0);
-                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Left, rectangle.Top + num4, (double)this.m_ClipFrameV.Width, (double)this.m_ClipFrameV.Height));
-                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Right - this.m_ClipFrameV.Width, rectangle.Top + num4, (double)this.m_ClipFrameV.Width, (double)this.m_ClipFrameV.Height));
+                    double handleOffsetY = (rectangle.Height / 2.0) - (this.m_ClipFrameH.Height / 2.0);
+                    handleOffsetY = Math.Round(handleOffsetY, 0);
+                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Left, rectangle.Top + handleOffsetY, this.m_ClipFrameV.Width, this.m_ClipFrameV.Height));
+                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Right - this.m_ClipFrameV.Width, rectangle.Top + handleOffsetY, this.m_ClipFrameV.Width, this.m_ClipFrameV.Height));
                 }
             }
-            Size realClipRect = this.RealClipRect.Size;
+            Size realClipSize = this.RealClipRect.Size;
             Color color = new Color() { A = 0xff, R = 0x2a, G = 0xbb, B = 0xff };
             // The size label goes above the frame when there is at least 14 units of room,
             // otherwise below it; when neither fits, no label is drawn. The numbers are in image
             // pixels, not screen units.
             if (rectangle.Top > 14.0)
             {
-                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipRect.Width, 0), Math.Round(realClipRect.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
+                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipSize.Width, 0), Math.Round(realClipSize.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
                 drawingContext.DrawText(text, new Point(rectangle.Left + 7.0, rectangle.Top - 14.0));
             }
             else if (rectangle.Bottom < (this.Height - 14.0))
             {
-                FormattedText text2 = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipRect.Width, 0), Math.Round(realClipRect.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
-                drawingContext.DrawText(text2, new Point(rectangle.Left + 7.0, rectangle.Bottom + 2.0));
+                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipSize.Width, 0), Math.Round(realClipSize.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
+                drawingContext.DrawText(text, new Point(rectangle.Left + 7.0, rectangle.Bottom + 2.0));
             }
         }
 
