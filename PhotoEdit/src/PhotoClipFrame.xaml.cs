@@ -448,8 +448,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (this.IsEnterInside(position))
                 {
                     CropOperationData data = new CropOperationData(CropOperationEnum.Apply, this.m_CropMode, 0, 0);
-                    CropEffectEventArgs e2 = new CropEffectEventArgs(PhotoEvents.CropEffectEvent, data);
-                    this.RaiseEvent(e2);
+                    CropEffectEventArgs cropArgs = new CropEffectEventArgs(PhotoEvents.CropEffectEvent, data);
+                    this.RaiseEvent(cropArgs);
                 }
             }
             else if (e.ClickCount == 1)
@@ -590,22 +590,22 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // The dragged corner is the pointer minus the grab offset, clamped into the
                 // control, so a resize can't leave the visible area.
-                Point point2 = position - this.m_DragMargin;
-                if (point2.X < 0.0)
+                Point draggedPoint = position - this.m_DragMargin;
+                if (draggedPoint.X < 0.0)
                 {
-                    point2.X = 0.0;
+                    draggedPoint.X = 0.0;
                 }
-                if (point2.X > this.Width)
+                if (draggedPoint.X > this.Width)
                 {
-                    point2.X = this.Width;
+                    draggedPoint.X = this.Width;
                 }
-                if (point2.Y < 0.0)
+                if (draggedPoint.Y < 0.0)
                 {
-                    point2.Y = 0.0;
+                    draggedPoint.Y = 0.0;
                 }
-                if (point2.Y > this.Height)
+                if (draggedPoint.Y > this.Height)
                 {
-                    point2.Y = this.Height;
+                    draggedPoint.Y = this.Height;
                 }
                 if (((this.m_DragMode == ClipFrameDragMode.LB) || (this.m_DragMode == ClipFrameDragMode.LT)) || ((this.m_DragMode == ClipFrameDragMode.RB) || (this.m_DragMode == ClipFrameDragMode.RT)))
                 {
@@ -613,46 +613,46 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     {
                         // Rect built from two points normalizes itself, so dragging past the fixed
                         // corner flips the frame instead of giving a negative size.
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, point2), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, draggedPoint), true);
                     }
                     else
                     {
-                        double num2 = point2.X - this.m_DragStartPoint.X;
-                        double num = point2.Y - this.m_DragStartPoint.Y;
+                        double deltaX = draggedPoint.X - this.m_DragStartPoint.X;
+                        double deltaY = draggedPoint.Y - this.m_DragStartPoint.Y;
                         // A zero delta is set to 1 to avoid dividing by zero and to keep a sign to
                         // copy.
-                        if (num2 == 0.0)
+                        if (deltaX == 0.0)
                         {
-                            num2 = 1.0;
+                            deltaX = 1.0;
                         }
-                        if (num == 0.0)
+                        if (deltaY == 0.0)
                         {
-                            num = 1.0;
+                            deltaY = 1.0;
                         }
                         // Whichever axis is too short for the ratio is lengthened to match the
                         // other, keeping its sign. Example: ratio 1.5, dx 300, dy 100 gives |3| >
                         // 1.5, so dx becomes 150. The result may pass the control edge; OnRender
                         // then clamps it.
-                        if ((Math.Abs((double)(num2 / num)) <= this.m_ClipRatio))
+                        if ((Math.Abs(deltaX / deltaY) <= this.m_ClipRatio))
                         {
-                            if (num < 0.0)
+                            if (deltaY < 0.0)
                             {
-                                num = 0.0 - Math.Abs((double)(num2 / this.m_ClipRatio));
+                                deltaY = 0.0 - Math.Abs(deltaX / this.m_ClipRatio);
                             }
                             else
                             {
-                                num = Math.Abs((double)(num2 / this.m_ClipRatio));
+                                deltaY = Math.Abs(deltaX / this.m_ClipRatio);
                             }
                         }
-                        else if (num2 < 0.0)
+                        else if (deltaX < 0.0)
                         {
-                            num2 = 0.0 - Math.Abs((double)(num * this.m_ClipRatio));
+                            deltaX = 0.0 - Math.Abs(deltaY * this.m_ClipRatio);
                         }
                         else
                         {
-                            num2 = Math.Abs((double)(num * this.m_ClipRatio));
+                            deltaX = Math.Abs(deltaY * this.m_ClipRatio);
                         }
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num2, this.m_DragStartPoint.Y + num)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, this.m_DragStartPoint.Y + deltaY)), true);
                     }
                 }
                 else if (this.m_CropMode == CropMode.FreeCrop)
@@ -661,11 +661,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // keeping the fixed opposite edge.
                     if ((this.m_DragMode == ClipFrameDragMode.T) || (this.m_DragMode == ClipFrameDragMode.B))
                     {
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + this.m_ClipRect.Width, point2.Y)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + this.m_ClipRect.Width, draggedPoint.Y)), true);
                     }
                     else
                     {
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + this.m_ClipRect.Height)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + this.m_ClipRect.Height)), true);
                     }
                 }
                 else
@@ -673,80 +673,80 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // A ratio-locked edge drag grows the frame from the fixed corner along the
                     // perpendicular axis. For T and L the sign is flipped, so the frame extends
                     // the same way it would when dragging B or R from its anchor.
-                    Rect empty = Rect.Empty;
+                    Rect newClipRect = Rect.Empty;
                     if (this.m_DragMode == ClipFrameDragMode.B)
                     {
-                        double num6 = (point2.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio;
-                        empty = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num6, point2.Y));
+                        double deltaX = (draggedPoint.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio;
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, draggedPoint.Y));
                     }
                     else if (this.m_DragMode == ClipFrameDragMode.T)
                     {
-                        double num5 = 0.0 - ((point2.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio);
-                        empty = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num5, point2.Y));
+                        double deltaX = 0.0 - ((draggedPoint.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio);
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, draggedPoint.Y));
                     }
                     else if (this.m_DragMode == ClipFrameDragMode.R)
                     {
-                        double num4 = (point2.X - this.m_DragStartPoint.X) / this.m_ClipRatio;
-                        empty = new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + num4));
+                        double deltaY = (draggedPoint.X - this.m_DragStartPoint.X) / this.m_ClipRatio;
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + deltaY));
                     }
                     else
                     {
-                        double num3 = 0.0 - ((point2.X - this.m_DragStartPoint.X) / this.m_ClipRatio);
-                        empty = new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + num3));
+                        double deltaY = 0.0 - ((draggedPoint.X - this.m_DragStartPoint.X) / this.m_ClipRatio);
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + deltaY));
                     }
                     // If the ratio-derived axis leaves the control, that axis is pinned to the
                     // boundary and the dragged axis is recomputed from the ratio. Only the first
                     // overflow found is fixed, and the anchor side comes from the pointer's
                     // direction.
-                    if (empty.Left < 0.0)
+                    if (newClipRect.Left < 0.0)
                     {
-                        if (point2.Y >= this.m_DragStartPoint.Y)
+                        if (draggedPoint.Y >= this.m_DragStartPoint.Y)
                         {
-                            empty = new Rect(0.0, empty.Top, empty.Right, empty.Right / this.m_ClipRatio);
+                            newClipRect = new Rect(0.0, newClipRect.Top, newClipRect.Right, newClipRect.Right / this.m_ClipRatio);
                         }
                         else
                         {
-                            empty = new Rect(0.0, this.m_DragStartPoint.Y - (empty.Right / this.m_ClipRatio), empty.Right, empty.Right / this.m_ClipRatio);
+                            newClipRect = new Rect(0.0, this.m_DragStartPoint.Y - (newClipRect.Right / this.m_ClipRatio), newClipRect.Right, newClipRect.Right / this.m_ClipRatio);
                         }
                     }
-                    else if (empty.Right > this.Width)
+                    else if (newClipRect.Right > this.Width)
                     {
-                        if (point2.Y >= this.m_DragStartPoint.Y)
+                        if (draggedPoint.Y >= this.m_DragStartPoint.Y)
                         {
-                            empty = new Rect(empty.Left, empty.Top, this.Width - empty.Left, (this.Width - empty.Left) / this.m_ClipRatio);
+                            newClipRect = new Rect(newClipRect.Left, newClipRect.Top, this.Width - newClipRect.Left, (this.Width - newClipRect.Left) / this.m_ClipRatio);
                         }
                         else
                         {
-                            empty = new Rect(empty.Left, this.m_DragStartPoint.Y - ((this.Width - empty.Left) / this.m_ClipRatio), this.Width - empty.Left, (this.Width - empty.Left) / this.m_ClipRatio);
+                            newClipRect = new Rect(newClipRect.Left, this.m_DragStartPoint.Y - ((this.Width - newClipRect.Left) / this.m_ClipRatio), this.Width - newClipRect.Left, (this.Width - newClipRect.Left) / this.m_ClipRatio);
                         }
                     }
-                    else if (empty.Top < 0.0)
+                    else if (newClipRect.Top < 0.0)
                     {
-                        if (point2.X >= this.m_DragStartPoint.X)
+                        if (draggedPoint.X >= this.m_DragStartPoint.X)
                         {
-                            empty = new Rect(empty.Left, 0.0, empty.Bottom * this.m_ClipRatio, empty.Bottom);
+                            newClipRect = new Rect(newClipRect.Left, 0.0, newClipRect.Bottom * this.m_ClipRatio, newClipRect.Bottom);
                         }
                         else
                         {
-                            empty = new Rect(empty.Right - (empty.Bottom * this.m_ClipRatio), 0.0, empty.Bottom * this.m_ClipRatio, empty.Bottom);
+                            newClipRect = new Rect(newClipRect.Right - (newClipRect.Bottom * this.m_ClipRatio), 0.0, newClipRect.Bottom * this.m_ClipRatio, newClipRect.Bottom);
                         }
                     }
-                    else if (empty.Bottom > this.Height)
+                    else if (newClipRect.Bottom > this.Height)
                     {
-                        if (point2.X >= this.m_DragStartPoint.X)
+                        if (draggedPoint.X >= this.m_DragStartPoint.X)
                         {
-                            empty = new Rect(empty.Left, empty.Top, (this.Height - empty.Top) * this.m_ClipRatio, this.Height - empty.Top);
+                            newClipRect = new Rect(newClipRect.Left, newClipRect.Top, (this.Height - newClipRect.Top) * this.m_ClipRatio, this.Height - newClipRect.Top);
                         }
                         else
                         {
-                            empty = new Rect(empty.Right - ((this.Height - empty.Top) * this.m_ClipRatio), empty.Top, (this.Height - empty.Top) * this.m_ClipRatio, this.Height - empty.Top);
+                            newClipRect = new Rect(newClipRect.Right - ((this.Height - newClipRect.Top) * this.m_ClipRatio), newClipRect.Top, (this.Height - newClipRect.Top) * this.m_ClipRatio, this.Height - newClipRect.Top);
                         }
                     }
                     // Rect.Empty marks no result, but every branch above assigns one, so this only
                     // guards against that initial value.
-                    if (empty != Rect.Empty)
+                    if (newClipRect != Rect.Empty)
                     {
-                        this.SetClipRect(empty, true);
+                        this.SetClipRect(newClipRect, true);
                     }
                 }
                 e.Handled = true;
