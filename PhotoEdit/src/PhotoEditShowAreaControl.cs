@@ -276,7 +276,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             }
             // The slider is set after the canvas has already scaled; ScaleSlider_ValueChanged then
             // sees the matching value and returns without scaling again.
-            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.CurrentScale);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.CurrentScale);
             SetFitButtonEnabled();
             UpdateCurrentScale();
         }
@@ -452,7 +452,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             // The slider is pushed to Maximum first so the next assignment is always a change and
             // fires ValueChanged, even when the fit position equals the previous slider value.
             m_ScaleSlider.Value = m_ScaleSlider.Maximum;
-            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.AdaptionScale);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.AdaptionScale);
             SetFitButtonEnabled();
         }
 
@@ -535,7 +535,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
                 double posy = (m_EditCanvas.ActualHeight - m_EditCanvas.ImageContentSize.Height) / 2;
 
                 m_EditCanvas.DisplayPhoto(posx, posy);
-                m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.CurrentScale);
+                m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.CurrentScale);
                 SetFitButtonEnabled();
                 return true;
             }
@@ -1019,7 +1019,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             this.m_EditCanvas.m_ScaleTransform.ScaleY = m_EditCanvas.m_ScaleTransform.ScaleX;
             this.m_EditCanvas.PreScale = m_EditCanvas.m_ScaleTransform.ScaleX;
             m_EditCanvas.ClipFrame.ImageResolution = orginSize;
-            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.AdaptionScale);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.AdaptionScale);
 
             double posx = (m_EditCanvas.ActualWidth - m_EditCanvas.ImageContentSize.Width) / 2;
             double posy = (m_EditCanvas.ActualHeight - m_EditCanvas.ImageContentSize.Height) / 2;
@@ -1198,7 +1198,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         {            
             // Setting the slider triggers ScaleSlider_ValueChanged, which does the zoom; if the
             // slider already sits there nothing rescales.
-            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.AdaptionScale);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.AdaptionScale);
         }
 
         /// <summary>
@@ -1206,7 +1206,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         /// </summary>
         private void SetImageToOrignalSize()
         {           
-            m_ScaleSlider.Value = (double)SetSliderValue(100);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(100);
         }
 
         /// <summary>
@@ -1233,7 +1233,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             }		
 	        // Programmatic updates that write the slider position of the current scale return
 	        // here, so setting the slider from code does not rescale the canvas a second time.
-	        if (e.NewValue == SetSliderValue(m_EditCanvas.CurrentScale))
+	        if (e.NewValue == ScaleToSliderValue(m_EditCanvas.CurrentScale))
 	        {
 	            return;
 	        }
@@ -1286,10 +1286,10 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         }
 
         /// <summary>
-        /// Set Slider Value;
+        /// Slider position that stands for a scale;
         /// </summary>
         /// <param name="scale">Scale value by Percentage</param>
-        private int SetSliderValue(double scale)
+        private int ScaleToSliderValue(double scale)
         {
             // Inverse of the slider mapping in ScaleSlider_ValueChanged, truncated to an integer.
             // With Maximum 200: scale 50 gives 50, scale 900 gives 100 + 800*100/1600 = 150. The
@@ -1349,7 +1349,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         /// </summary>
         public void OnCanvasSizeChanged()
         {
-            m_ScaleSlider.Value = (double)SetSliderValue(m_EditCanvas.CurrentScale);
+            m_ScaleSlider.Value = (double)ScaleToSliderValue(m_EditCanvas.CurrentScale);
             this.SetFitButtonEnabled();
             UpdateCurrentScale();
         }
