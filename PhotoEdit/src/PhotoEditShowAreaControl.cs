@@ -98,7 +98,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
         public bool IsClipingPhoto
         {
             get { return (bool)GetValue(IsClipingPhotoProperty); }
-            set { this.SetValue(IsClipingPhotoProperty, (bool)value); }
+            set { this.SetValue(IsClipingPhotoProperty, value); }
         }
 
         /// <summary>
@@ -251,26 +251,26 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             // zooming in and out does not land on exactly the same scale values. The seed is the
             // current second, so calls within one second get the same sequence.
             Random r = new Random(System.DateTime.Now.Second);
-            double tempZoomP = 1.16;
+            double zoomFactor = 1.16;
             double scale = 100;
             if(ZoomIn)
             {
 
                 // Zoom in is clamped to 1600 percent; zoom out below is clamped to 1 percent.
-                scale = m_EditCanvas.CurrentScale * ( tempZoomP - 0.03 * r.NextDouble());
-                if (scale >= 1600)
+                scale = m_EditCanvas.CurrentScale * ( zoomFactor - 0.03 * r.NextDouble());
+                if (scale >= EditPhotoCanvas.MaxScale)
                 {
-                    scale = 1600;
+                    scale = EditPhotoCanvas.MaxScale;
                 }
 
                 m_EditCanvas.ScalePhoto(scale,true);
             }
             else
             {
-                scale = m_EditCanvas.CurrentScale / ( tempZoomP - 0.03 * r.NextDouble());
-                if (scale <= 1)
+                scale = m_EditCanvas.CurrentScale / ( zoomFactor - 0.03 * r.NextDouble());
+                if (scale <= EditPhotoCanvas.MinScale)
                 {
-                    scale = 1;
+                    scale = EditPhotoCanvas.MinScale;
                 }
                 m_EditCanvas.ScalePhoto(scale,false);
             }
