@@ -525,12 +525,12 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             try
             {
-                JpegBitmapEncoder pngAddFrame = new JpegBitmapEncoder();
+                JpegBitmapEncoder jpegEncoder = new JpegBitmapEncoder();
                 using (System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Create))
                 {
-                    pngAddFrame.Frames.Add(BitmapFrame.Create(cBitMap));
-                    pngAddFrame.QualityLevel = 85;
-                    pngAddFrame.Save(fs);
+                    jpegEncoder.Frames.Add(BitmapFrame.Create(cBitMap));
+                    jpegEncoder.QualityLevel = 85;
+                    jpegEncoder.Save(fs);
                 }
                 return true;
 
