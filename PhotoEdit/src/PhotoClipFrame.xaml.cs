@@ -119,11 +119,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 // Only the horizontal ratio is used for both axes, so the control's Width/Height
                 // are expected to match the image's aspect ratio; otherwise the vertical mapping
                 // drifts.
-                double num2 = this.Width / this.m_ImageResolution.Width;
-                Size size = new Size(value.Width * num2 / 2.0, value.Height * num2 / 2.0);
-                double num = this.Width / 2.0;
-                double num3 = this.Height / 2.0;
-                this.SetClipRect(new Rect(num - size.Width, num3 - size.Height, size.Width * 2.0, size.Height * 2.0), false);
+                double scale = this.Width / this.m_ImageResolution.Width;
+                Size size = new Size(value.Width * scale / 2.0, value.Height * scale / 2.0);
+                double centerX = this.Width / 2.0;
+                double centerY = this.Height / 2.0;
+                this.SetClipRect(new Rect(centerX - size.Width, centerY - size.Height, size.Width * 2.0, size.Height * 2.0), false);
                 this.m_LastClipSize = value;
             }
         }
@@ -141,11 +141,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     return Rect.Empty;
                 }
-                double num = this.Width / this.m_ImageResolution.Width;
-                double x = this.m_ClipRect.Left / num;
-                double y = this.m_ClipRect.Top / num;
-                double num4 = x + (this.m_ClipRect.Width / num);
-                double num5 = y + (this.m_ClipRect.Height / num);
+                double scale = this.Width / this.m_ImageResolution.Width;
+                double x = this.m_ClipRect.Left / scale;
+                double y = this.m_ClipRect.Top / scale;
+                double right = x + (this.m_ClipRect.Width / scale);
+                double bottom = y + (this.m_ClipRect.Height / scale);
                 if (x < 0.0)
                 {
                     x = 0.0;
@@ -154,16 +154,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 {
                     y = 0.0;
                 }
-                if (num4 > this.m_ImageResolution.Width)
+                if (right > this.m_ImageResolution.Width)
                 {
-                    num4 = this.m_ImageResolution.Width;
+                    right = this.m_ImageResolution.Width;
                 }
-                if (num5 > this.m_ImageResolution.Height)
+                if (bottom > this.m_ImageResolution.Height)
                 {
-                    num5 = this.m_ImageResolution.Height;
+                    bottom = this.m_ImageResolution.Height;
                 }
                 // Built from two corners, so a clamped result never has negative size.
-                return new Rect(new Point(x, y), new Point(num4, num5));
+                return new Rect(new Point(x, y), new Point(right, bottom));
             }
         }
 
@@ -240,7 +240,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameLT.Width))) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
         }
 
@@ -250,7 +250,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRT.Width)) && (position.X <= rect.Right)) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
         }
 
@@ -260,7 +260,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameLT.Width))) && (position.Y >= (rect.Bottom - this.m_ClipFrameLB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -270,7 +270,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRB.Width)) && (position.X <= rect.Right)) && (position.Y >= (rect.Bottom - this.m_ClipFrameRB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -280,7 +280,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             // Strict inequalities leave the corner zones to the corner tests, so a point is never
             // claimed by both an edge and a corner.
             return ((((position.X > (rect.Left + this.m_ClipFrameLT.Width)) && (position.X < (rect.Right - this.m_ClipFrameRT.Width))) && (position.Y >= rect.Top)) && (position.Y <= (rect.Top + this.m_ClipFrameLT.Height)));
@@ -292,7 +292,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= rect.Left) && (position.X <= (rect.Left + this.m_ClipFrameRT.Width))) && (position.Y > (rect.Top + this.m_ClipFrameLT.Height))) && (position.Y < (rect.Bottom - this.m_ClipFrameLT.Height)));
         }
 
@@ -302,7 +302,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X >= (rect.Right - this.m_ClipFrameRT.Width)) && (position.X <= rect.Right)) && (position.Y > (rect.Top + this.m_ClipFrameRT.Height))) && (position.Y < (rect.Bottom - this.m_ClipFrameRB.Height)));
         }
 
@@ -312,7 +312,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 return false;
             }
-            Rect rect = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
+            Rect rect = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
             return ((((position.X > (rect.Left + this.m_ClipFrameLB.Width)) && (position.X < (rect.Right - this.m_ClipFrameRB.Width))) && (position.Y >= (rect.Bottom - this.m_ClipFrameLB.Height))) && (position.Y <= rect.Bottom));
         }
 
@@ -323,8 +323,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         /// </summary>
         private bool IsEnterInside(Point position)
         {
-            double num = this.m_ClipFrameLT.Width - this.m_Margin;
-            return ((((position.X > (this.m_ClipRect.Left + num)) && (position.X < (this.m_ClipRect.Right - num))) && (position.Y > (this.m_ClipRect.Top + num))) && (position.Y < (this.m_ClipRect.Bottom - num)));
+            double inset = this.m_ClipFrameLT.Width - this.m_Margin;
+            return ((((position.X > (this.m_ClipRect.Left + inset)) && (position.X < (this.m_ClipRect.Right - inset))) && (position.Y > (this.m_ClipRect.Top + inset))) && (position.Y < (this.m_ClipRect.Bottom - inset)));
         }
 
         /// <summary>
@@ -335,9 +335,9 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
         {
             if (rect != this.m_ClipRect)
             {
-                bool flag = rect.Size != this.m_ClipRect.Size;
+                bool sizeChanged = rect.Size != this.m_ClipRect.Size;
                 this.m_ClipRect = rect;
-                if (flag && isRaiseEvent)
+                if (sizeChanged && isRaiseEvent)
                 {
                     this.RaiseClipSizeChangedEvent();
                 }
@@ -381,60 +381,60 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 }
                 this.m_ClipRect = new Rect(new Point(left, top), new Point(right, bottom));
             }
-            Rect rectangle = new Rect((double)((this.m_ClipRect.Left - this.m_Margin)), (double)((this.m_ClipRect.Top - this.m_Margin)), (double)((this.m_ClipRect.Width + (this.m_Margin * 2))), (double)((this.m_ClipRect.Height + (this.m_Margin * 2))));
-            SolidColorBrush brush = new SolidColorBrush(new Color() { A = (byte)0x7f, R = (byte)0, G = (byte)0, B = (byte)0 });
+            Rect rectangle = new Rect(this.m_ClipRect.Left - this.m_Margin, this.m_ClipRect.Top - this.m_Margin, this.m_ClipRect.Width + (this.m_Margin * 2), this.m_ClipRect.Height + (this.m_Margin * 2));
+            SolidColorBrush brush = new SolidColorBrush(new Color() { A = 0x7f, R = 0, G = 0, B = 0 });
             // The mask edges are snapped to whole device units, rounding the top-left corner and
             // truncating the bottom-right, so the four shading strips meet without seams or
             // overlap.
-            Rect rect3 = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((double)(int)this.m_ClipRect.Right, (double)(int)this.m_ClipRect.Bottom));
+            Rect snappedClipRect = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((double)(int)this.m_ClipRect.Right, (double)(int)this.m_ClipRect.Bottom));
             // Four strips darken everything outside the frame: full-width bands above and below,
             // and side pieces only as tall as the frame.
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, 0.0, this.Width, rect3.Top));
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, rect3.Bottom, this.Width, this.Height - rect3.Bottom));
-            drawingContext.DrawRectangle(brush, null, new Rect(0.0, rect3.Top, rect3.Left, rect3.Height));
-            drawingContext.DrawRectangle(brush, null, new Rect(rect3.Right, rect3.Top, this.Width - rect3.Right, rect3.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Top, this.m_ClipRect.Width, (double)this.m_ClipFrameLineH.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Bottom - this.m_ClipFrameLineH.Height, this.m_ClipRect.Width, (double)this.m_ClipFrameLineH.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Left, this.m_ClipRect.Top, (double)this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
-            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Right - this.m_ClipFrameLineV.Width, this.m_ClipRect.Top, (double)this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, 0.0, this.Width, snappedClipRect.Top));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, snappedClipRect.Bottom, this.Width, this.Height - snappedClipRect.Bottom));
+            drawingContext.DrawRectangle(brush, null, new Rect(0.0, snappedClipRect.Top, snappedClipRect.Left, snappedClipRect.Height));
+            drawingContext.DrawRectangle(brush, null, new Rect(snappedClipRect.Right, snappedClipRect.Top, this.Width - snappedClipRect.Right, snappedClipRect.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Top, this.m_ClipRect.Width, this.m_ClipFrameLineH.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineH, new Rect(this.m_ClipRect.Left, rectangle.Bottom - this.m_ClipFrameLineH.Height, this.m_ClipRect.Width, this.m_ClipFrameLineH.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Left, this.m_ClipRect.Top, this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
+            drawingContext.DrawImage(this.m_ClipFrameLineV, new Rect(rectangle.Right - this.m_ClipFrameLineV.Width, this.m_ClipRect.Top, this.m_ClipFrameLineV.Width, this.m_ClipRect.Height));
             if (((this.m_CropMode != CropMode.Desktop) && (this.m_CropMode != CropMode.ZENVALORBLOG)) && (this.m_CropMode != CropMode.POPO))
             {
-                drawingContext.DrawImage(this.m_ClipFrameLT, new Rect(rectangle.Left, rectangle.Top, (double)this.m_ClipFrameLT.Width, (double)this.m_ClipFrameLT.Height));
-                drawingContext.DrawImage(this.m_ClipFrameRT, new Rect(rectangle.Right - this.m_ClipFrameRT.Width, rectangle.Top, (double)this.m_ClipFrameRT.Width, (double)this.m_ClipFrameRT.Height));
-                drawingContext.DrawImage(this.m_ClipFrameLB, new Rect(rectangle.Left, rectangle.Bottom - this.m_ClipFrameLB.Height, (double)this.m_ClipFrameLB.Width, (double)this.m_ClipFrameLB.Height));
-                drawingContext.DrawImage(this.m_ClipFrameRB, new Rect(rectangle.Right - this.m_ClipFrameRB.Width, rectangle.Bottom - this.m_ClipFrameRB.Height, (double)this.m_ClipFrameRB.Width, (double)this.m_ClipFrameRB.Height));
+                drawingContext.DrawImage(this.m_ClipFrameLT, new Rect(rectangle.Left, rectangle.Top, this.m_ClipFrameLT.Width, this.m_ClipFrameLT.Height));
+                drawingContext.DrawImage(this.m_ClipFrameRT, new Rect(rectangle.Right - this.m_ClipFrameRT.Width, rectangle.Top, this.m_ClipFrameRT.Width, this.m_ClipFrameRT.Height));
+                drawingContext.DrawImage(this.m_ClipFrameLB, new Rect(rectangle.Left, rectangle.Bottom - this.m_ClipFrameLB.Height, this.m_ClipFrameLB.Width, this.m_ClipFrameLB.Height));
+                drawingContext.DrawImage(this.m_ClipFrameRB, new Rect(rectangle.Right - this.m_ClipFrameRB.Width, rectangle.Bottom - this.m_ClipFrameRB.Height, this.m_ClipFrameRB.Width, this.m_ClipFrameRB.Height));
                 // Mid-edge handles are drawn only when the edge is longer than 21 units, so they
                 // never crowd the corner images. The vertical offset uses the horizontal handle
                 // image's height.
                 if (rectangle.Width > 21.0)
                 {
-                    double num5 = (rectangle.Width / 2.0) - (((double)this.m_ClipFrameH.Width) / 2.0);
-                    num5 = Math.Round(num5, 0);
-                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + num5, rectangle.Top, (double)this.m_ClipFrameH.Width, (double)this.m_ClipFrameH.Height));
-                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + num5, rectangle.Bottom - this.m_ClipFrameH.Height, (double)this.m_ClipFrameH.Width, (double)this.m_ClipFrameH.Height));
+                    double handleOffsetX = (rectangle.Width / 2.0) - (this.m_ClipFrameH.Width / 2.0);
+                    handleOffsetX = Math.Round(handleOffsetX, 0);
+                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + handleOffsetX, rectangle.Top, this.m_ClipFrameH.Width, this.m_ClipFrameH.Height));
+                    drawingContext.DrawImage(this.m_ClipFrameH, new Rect(rectangle.Left + handleOffsetX, rectangle.Bottom - this.m_ClipFrameH.Height, this.m_ClipFrameH.Width, this.m_ClipFrameH.Height));
                 }
                 if (rectangle.Height > 21.0)
                 {
-                    double num4 = (rectangle.Height / 2.0) - (((double)this.m_ClipFrameH.Height) / 2.0);
-                    num4 = Math.Round(num4, 0);
-                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Left, rectangle.Top + num4, (double)this.m_ClipFrameV.Width, (double)this.m_ClipFrameV.Height));
-                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Right - this.m_ClipFrameV.Width, rectangle.Top + num4, (double)this.m_ClipFrameV.Width, (double)this.m_ClipFrameV.Height));
+                    double handleOffsetY = (rectangle.Height / 2.0) - (this.m_ClipFrameH.Height / 2.0);
+                    handleOffsetY = Math.Round(handleOffsetY, 0);
+                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Left, rectangle.Top + handleOffsetY, this.m_ClipFrameV.Width, this.m_ClipFrameV.Height));
+                    drawingContext.DrawImage(this.m_ClipFrameV, new Rect(rectangle.Right - this.m_ClipFrameV.Width, rectangle.Top + handleOffsetY, this.m_ClipFrameV.Width, this.m_ClipFrameV.Height));
                 }
             }
-            Size realClipRect = this.RealClipRect.Size;
+            Size realClipSize = this.RealClipRect.Size;
             Color color = new Color() { A = 0xff, R = 0x2a, G = 0xbb, B = 0xff };
             // The size label goes above the frame when there is at least 14 units of room,
             // otherwise below it; when neither fits, no label is drawn. The numbers are in image
             // pixels, not screen units.
             if (rectangle.Top > 14.0)
             {
-                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipRect.Width, 0), Math.Round(realClipRect.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
+                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipSize.Width, 0), Math.Round(realClipSize.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
                 drawingContext.DrawText(text, new Point(rectangle.Left + 7.0, rectangle.Top - 14.0));
             }
             else if (rectangle.Bottom < (this.Height - 14.0))
             {
-                FormattedText text2 = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipRect.Width, 0), Math.Round(realClipRect.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
-                drawingContext.DrawText(text2, new Point(rectangle.Left + 7.0, rectangle.Bottom + 2.0));
+                FormattedText text = new FormattedText(string.Format("{0} x {1}", Math.Round(realClipSize.Width, 0), Math.Round(realClipSize.Height, 0)), CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("arial"), 12.0, new SolidColorBrush(color));
+                drawingContext.DrawText(text, new Point(rectangle.Left + 7.0, rectangle.Bottom + 2.0));
             }
         }
 
@@ -448,8 +448,8 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 if (this.IsEnterInside(position))
                 {
                     CropOperationData data = new CropOperationData(CropOperationEnum.Apply, this.m_CropMode, 0, 0);
-                    CropEffectEventArgs e2 = new CropEffectEventArgs(PhotoEvents.CropEffectEvent, data);
-                    this.RaiseEvent(e2);
+                    CropEffectEventArgs cropArgs = new CropEffectEventArgs(PhotoEvents.CropEffectEvent, data);
+                    this.RaiseEvent(cropArgs);
                 }
             }
             else if (e.ClickCount == 1)
@@ -590,22 +590,22 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             {
                 // The dragged corner is the pointer minus the grab offset, clamped into the
                 // control, so a resize can't leave the visible area.
-                Point point2 = position - this.m_DragMargin;
-                if (point2.X < 0.0)
+                Point draggedPoint = position - this.m_DragMargin;
+                if (draggedPoint.X < 0.0)
                 {
-                    point2.X = 0.0;
+                    draggedPoint.X = 0.0;
                 }
-                if (point2.X > this.Width)
+                if (draggedPoint.X > this.Width)
                 {
-                    point2.X = this.Width;
+                    draggedPoint.X = this.Width;
                 }
-                if (point2.Y < 0.0)
+                if (draggedPoint.Y < 0.0)
                 {
-                    point2.Y = 0.0;
+                    draggedPoint.Y = 0.0;
                 }
-                if (point2.Y > this.Height)
+                if (draggedPoint.Y > this.Height)
                 {
-                    point2.Y = this.Height;
+                    draggedPoint.Y = this.Height;
                 }
                 if (((this.m_DragMode == ClipFrameDragMode.LB) || (this.m_DragMode == ClipFrameDragMode.LT)) || ((this.m_DragMode == ClipFrameDragMode.RB) || (this.m_DragMode == ClipFrameDragMode.RT)))
                 {
@@ -613,46 +613,46 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     {
                         // Rect built from two points normalizes itself, so dragging past the fixed
                         // corner flips the frame instead of giving a negative size.
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, point2), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, draggedPoint), true);
                     }
                     else
                     {
-                        double num2 = point2.X - this.m_DragStartPoint.X;
-                        double num = point2.Y - this.m_DragStartPoint.Y;
+                        double deltaX = draggedPoint.X - this.m_DragStartPoint.X;
+                        double deltaY = draggedPoint.Y - this.m_DragStartPoint.Y;
                         // A zero delta is set to 1 to avoid dividing by zero and to keep a sign to
                         // copy.
-                        if (num2 == 0.0)
+                        if (deltaX == 0.0)
                         {
-                            num2 = 1.0;
+                            deltaX = 1.0;
                         }
-                        if (num == 0.0)
+                        if (deltaY == 0.0)
                         {
-                            num = 1.0;
+                            deltaY = 1.0;
                         }
                         // Whichever axis is too short for the ratio is lengthened to match the
                         // other, keeping its sign. Example: ratio 1.5, dx 300, dy 100 gives |3| >
                         // 1.5, so dx becomes 150. The result may pass the control edge; OnRender
                         // then clamps it.
-                        if ((Math.Abs((double)(num2 / num)) <= this.m_ClipRatio))
+                        if ((Math.Abs(deltaX / deltaY) <= this.m_ClipRatio))
                         {
-                            if (num < 0.0)
+                            if (deltaY < 0.0)
                             {
-                                num = 0.0 - Math.Abs((double)(num2 / this.m_ClipRatio));
+                                deltaY = 0.0 - Math.Abs(deltaX / this.m_ClipRatio);
                             }
                             else
                             {
-                                num = Math.Abs((double)(num2 / this.m_ClipRatio));
+                                deltaY = Math.Abs(deltaX / this.m_ClipRatio);
                             }
                         }
-                        else if (num2 < 0.0)
+                        else if (deltaX < 0.0)
                         {
-                            num2 = 0.0 - Math.Abs((double)(num * this.m_ClipRatio));
+                            deltaX = 0.0 - Math.Abs(deltaY * this.m_ClipRatio);
                         }
                         else
                         {
-                            num2 = Math.Abs((double)(num * this.m_ClipRatio));
+                            deltaX = Math.Abs(deltaY * this.m_ClipRatio);
                         }
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num2, this.m_DragStartPoint.Y + num)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, this.m_DragStartPoint.Y + deltaY)), true);
                     }
                 }
                 else if (this.m_CropMode == CropMode.FreeCrop)
@@ -661,11 +661,11 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // keeping the fixed opposite edge.
                     if ((this.m_DragMode == ClipFrameDragMode.T) || (this.m_DragMode == ClipFrameDragMode.B))
                     {
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + this.m_ClipRect.Width, point2.Y)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + this.m_ClipRect.Width, draggedPoint.Y)), true);
                     }
                     else
                     {
-                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + this.m_ClipRect.Height)), true);
+                        this.SetClipRect(new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + this.m_ClipRect.Height)), true);
                     }
                 }
                 else
@@ -673,80 +673,80 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                     // A ratio-locked edge drag grows the frame from the fixed corner along the
                     // perpendicular axis. For T and L the sign is flipped, so the frame extends
                     // the same way it would when dragging B or R from its anchor.
-                    Rect empty = Rect.Empty;
+                    Rect newClipRect = Rect.Empty;
                     if (this.m_DragMode == ClipFrameDragMode.B)
                     {
-                        double num6 = (point2.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio;
-                        empty = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num6, point2.Y));
+                        double deltaX = (draggedPoint.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio;
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, draggedPoint.Y));
                     }
                     else if (this.m_DragMode == ClipFrameDragMode.T)
                     {
-                        double num5 = 0.0 - ((point2.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio);
-                        empty = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + num5, point2.Y));
+                        double deltaX = 0.0 - ((draggedPoint.Y - this.m_DragStartPoint.Y) * this.m_ClipRatio);
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(this.m_DragStartPoint.X + deltaX, draggedPoint.Y));
                     }
                     else if (this.m_DragMode == ClipFrameDragMode.R)
                     {
-                        double num4 = (point2.X - this.m_DragStartPoint.X) / this.m_ClipRatio;
-                        empty = new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + num4));
+                        double deltaY = (draggedPoint.X - this.m_DragStartPoint.X) / this.m_ClipRatio;
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + deltaY));
                     }
                     else
                     {
-                        double num3 = 0.0 - ((point2.X - this.m_DragStartPoint.X) / this.m_ClipRatio);
-                        empty = new Rect(this.m_DragStartPoint, new Point(point2.X, this.m_DragStartPoint.Y + num3));
+                        double deltaY = 0.0 - ((draggedPoint.X - this.m_DragStartPoint.X) / this.m_ClipRatio);
+                        newClipRect = new Rect(this.m_DragStartPoint, new Point(draggedPoint.X, this.m_DragStartPoint.Y + deltaY));
                     }
                     // If the ratio-derived axis leaves the control, that axis is pinned to the
                     // boundary and the dragged axis is recomputed from the ratio. Only the first
                     // overflow found is fixed, and the anchor side comes from the pointer's
                     // direction.
-                    if (empty.Left < 0.0)
+                    if (newClipRect.Left < 0.0)
                     {
-                        if (point2.Y >= this.m_DragStartPoint.Y)
+                        if (draggedPoint.Y >= this.m_DragStartPoint.Y)
                         {
-                            empty = new Rect(0.0, empty.Top, empty.Right, empty.Right / this.m_ClipRatio);
+                            newClipRect = new Rect(0.0, newClipRect.Top, newClipRect.Right, newClipRect.Right / this.m_ClipRatio);
                         }
                         else
                         {
-                            empty = new Rect(0.0, this.m_DragStartPoint.Y - (empty.Right / this.m_ClipRatio), empty.Right, empty.Right / this.m_ClipRatio);
+                            newClipRect = new Rect(0.0, this.m_DragStartPoint.Y - (newClipRect.Right / this.m_ClipRatio), newClipRect.Right, newClipRect.Right / this.m_ClipRatio);
                         }
                     }
-                    else if (empty.Right > this.Width)
+                    else if (newClipRect.Right > this.Width)
                     {
-                        if (point2.Y >= this.m_DragStartPoint.Y)
+                        if (draggedPoint.Y >= this.m_DragStartPoint.Y)
                         {
-                            empty = new Rect(empty.Left, empty.Top, this.Width - empty.Left, (this.Width - empty.Left) / this.m_ClipRatio);
+                            newClipRect = new Rect(newClipRect.Left, newClipRect.Top, this.Width - newClipRect.Left, (this.Width - newClipRect.Left) / this.m_ClipRatio);
                         }
                         else
                         {
-                            empty = new Rect(empty.Left, this.m_DragStartPoint.Y - ((this.Width - empty.Left) / this.m_ClipRatio), this.Width - empty.Left, (this.Width - empty.Left) / this.m_ClipRatio);
+                            newClipRect = new Rect(newClipRect.Left, this.m_DragStartPoint.Y - ((this.Width - newClipRect.Left) / this.m_ClipRatio), this.Width - newClipRect.Left, (this.Width - newClipRect.Left) / this.m_ClipRatio);
                         }
                     }
-                    else if (empty.Top < 0.0)
+                    else if (newClipRect.Top < 0.0)
                     {
-                        if (point2.X >= this.m_DragStartPoint.X)
+                        if (draggedPoint.X >= this.m_DragStartPoint.X)
                         {
-                            empty = new Rect(empty.Left, 0.0, empty.Bottom * this.m_ClipRatio, empty.Bottom);
+                            newClipRect = new Rect(newClipRect.Left, 0.0, newClipRect.Bottom * this.m_ClipRatio, newClipRect.Bottom);
                         }
                         else
                         {
-                            empty = new Rect(empty.Right - (empty.Bottom * this.m_ClipRatio), 0.0, empty.Bottom * this.m_ClipRatio, empty.Bottom);
+                            newClipRect = new Rect(newClipRect.Right - (newClipRect.Bottom * this.m_ClipRatio), 0.0, newClipRect.Bottom * this.m_ClipRatio, newClipRect.Bottom);
                         }
                     }
-                    else if (empty.Bottom > this.Height)
+                    else if (newClipRect.Bottom > this.Height)
                     {
-                        if (point2.X >= this.m_DragStartPoint.X)
+                        if (draggedPoint.X >= this.m_DragStartPoint.X)
                         {
-                            empty = new Rect(empty.Left, empty.Top, (this.Height - empty.Top) * this.m_ClipRatio, this.Height - empty.Top);
+                            newClipRect = new Rect(newClipRect.Left, newClipRect.Top, (this.Height - newClipRect.Top) * this.m_ClipRatio, this.Height - newClipRect.Top);
                         }
                         else
                         {
-                            empty = new Rect(empty.Right - ((this.Height - empty.Top) * this.m_ClipRatio), empty.Top, (this.Height - empty.Top) * this.m_ClipRatio, this.Height - empty.Top);
+                            newClipRect = new Rect(newClipRect.Right - ((this.Height - newClipRect.Top) * this.m_ClipRatio), newClipRect.Top, (this.Height - newClipRect.Top) * this.m_ClipRatio, this.Height - newClipRect.Top);
                         }
                     }
                     // Rect.Empty marks no result, but every branch above assigns one, so this only
                     // guards against that initial value.
-                    if (empty != Rect.Empty)
+                    if (newClipRect != Rect.Empty)
                     {
-                        this.SetClipRect(empty, true);
+                        this.SetClipRect(newClipRect, true);
                     }
                 }
                 e.Handled = true;
