@@ -84,7 +84,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             ClipSizeChangedData data = new ClipSizeChangedData();
             data.Width = (int)Math.Round(realClipRect.Width, 0);
             data.Height = (int)Math.Round(realClipRect.Height, 0);
-            this.m_LastClipSize = new Size((double)data.Width, (double)data.Height);
+            this.m_LastClipSize = new Size(data.Width, data.Height);
             ClipFrameSizeChangedArgs e = new ClipFrameSizeChangedArgs(PhotoEvents.ClipSizeChangedEvent, data);
             this.RaiseEvent(e);
         }
@@ -386,7 +386,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
             // The mask edges are snapped to whole device units, rounding the top-left corner and
             // truncating the bottom-right, so the four shading strips meet without seams or
             // overlap.
-            Rect snappedClipRect = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((double)(int)this.m_ClipRect.Right, (double)(int)this.m_ClipRect.Bottom));
+            Rect snappedClipRect = new Rect(new Point(Math.Round(this.m_ClipRect.Left), Math.Round(this.m_ClipRect.Top)), new Point((int)this.m_ClipRect.Right, (int)this.m_ClipRect.Bottom));
             // Four strips darken everything outside the frame: full-width bands above and below,
             // and side pieces only as tall as the frame.
             drawingContext.DrawRectangle(brush, null, new Rect(0.0, 0.0, this.Width, snappedClipRect.Top));

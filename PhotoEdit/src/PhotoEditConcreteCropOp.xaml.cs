@@ -373,16 +373,16 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
                 case CropMode.FourToThree:
                     // For 4:3 on 1920x1080 the width is min(1920, 1440) = 1440 and the height
                     // min(1080, 1080) = 1080.
-                    m_MaxCropWidth = (int)Math.Min((double)m_ImageWidth, Math.Round((m_ImageHeight * 4.0 / 3.0)));
-                    m_MaxCropHeight = (int)Math.Min((double)m_ImageHeight, Math.Round((m_MaxCropWidth * 3.0 / 4)));
+                    m_MaxCropWidth = (int)Math.Min(m_ImageWidth, Math.Round((m_ImageHeight * 4.0 / 3.0)));
+                    m_MaxCropHeight = (int)Math.Min(m_ImageHeight, Math.Round((m_MaxCropWidth * 3.0 / 4)));
                     break;
                 case CropMode.ThreeToTwo:
-                    m_MaxCropWidth = (int)Math.Min((double)m_ImageWidth, Math.Round((m_ImageHeight * 3.0 / 2.0)));
-                    m_MaxCropHeight = (int)Math.Min((double)m_ImageHeight, Math.Round((m_MaxCropWidth * 2.0 / 3)));
+                    m_MaxCropWidth = (int)Math.Min(m_ImageWidth, Math.Round((m_ImageHeight * 3.0 / 2.0)));
+                    m_MaxCropHeight = (int)Math.Min(m_ImageHeight, Math.Round((m_MaxCropWidth * 2.0 / 3)));
                     break;
                 case CropMode.SixteenToNine:
-                    m_MaxCropWidth = (int)Math.Min((double)m_ImageWidth, Math.Round((m_ImageHeight * 16.0 / 9.0)));
-                    m_MaxCropHeight = (int)Math.Min((double)m_ImageHeight, Math.Round((m_MaxCropWidth * 9.0 / 16)));
+                    m_MaxCropWidth = (int)Math.Min(m_ImageWidth, Math.Round((m_ImageHeight * 16.0 / 9.0)));
+                    m_MaxCropHeight = (int)Math.Min(m_ImageHeight, Math.Round((m_MaxCropWidth * 9.0 / 16)));
                     break;
             }
         }

@@ -27,7 +27,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
     public ButtonItem m_EditWinBackBtn;
     private bool m_bHaveSaved;
     public PhotoEditControl()
-      : base("PhotoEditRes.xaml")
+      : base(m_xaml)
     {
     }
 
@@ -357,7 +357,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
 
     private void ReInitControlData(Bitmap bitmap, EditImageStruct editImageStruct, bool bIsOrginPhoto)
     {
-      this.m_PhotoLeftEditsControl.UpdateOrginPhotoSizeToOp(new Size((double)bitmap.Width, (double)bitmap.Height));
+      this.m_PhotoLeftEditsControl.UpdateOrginPhotoSizeToOp(new Size(bitmap.Width, bitmap.Height));
       this.ReInitRightControlData(bitmap, editImageStruct, bIsOrginPhoto);
       this.m_PhotoLeftEditsControl.InitCropControlData();
       this.ReInitLeftControlData(bitmap);
@@ -402,7 +402,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit
       Bitmap showBitMap = this.m_PhotoEditShowAreaControl.GetShowBitMap();
       if (showBitMap == null)
         return;
-      Size size = new Size((double)showBitMap.Width, (double)showBitMap.Height);
+      Size size = new Size(showBitMap.Width, showBitMap.Height);
       this.m_PhotoLeftEditsControl.InitOrginPhotoSizeToOp(size);
     }
 

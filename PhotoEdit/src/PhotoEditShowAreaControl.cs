@@ -1045,7 +1045,7 @@ namespace Com.Zenvalor.Phoebe.PhotoEdit {
             // return true.
             if (cropOperationData.CropOperation == CropOperationEnum.CropSizeChanged)
             {
-                m_EditCanvas.ClipFrame.ClipSize = new Size((double)cropOperationData.Width, (double)cropOperationData.Height);
+                m_EditCanvas.ClipFrame.ClipSize = new Size(cropOperationData.Width, cropOperationData.Height);
                 m_EditCanvas.ClipFrame.CropMode = cropOperationData.CropMode;
             }
             else if (cropOperationData.CropOperation == CropOperationEnum.Apply)
